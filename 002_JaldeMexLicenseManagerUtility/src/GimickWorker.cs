@@ -1,0 +1,69 @@
+using System;
+using ActBrickDotNetWrapper;
+
+namespace JaldeMex.LicenseManager.Utility
+{
+    /// <summary>
+    /// Each worker owns its own GimickServer, so the delegate that began the call is the one
+    /// EndLoad ends.
+    /// </summary>
+    class GimickWorker
+    {
+        GimickServer serverObject = new GimickServer();
+
+        /// <summary>
+        /// Progress types not matched below reload all licences.
+        /// </summary>
+        public void StartWork(LoadingEntertainer entertainer, SessionData data, ActTransactionStatusHandler callback1, ProgressType pType)
+        {
+            AsyncCallback callbackMethod = new AsyncCallback(FinishedWork);
+            IAsyncResult helper;
+            if (pType == ProgressType.Connecting)
+            {
+                // Connecting and ConnectingOnLoad differ only in the isAppLoading flag passed on.
+                helper = serverObject.BeginCheckConnection(entertainer, data, false, callbackMethod);
+            }
+            else if (pType == ProgressType.ConnectingOnLoad)
+            {
+                helper = serverObject.BeginCheckConnection(entertainer, data, true, callbackMethod);
+            }
+            else if (pType == ProgressType.Delaying)
+            {
+                helper = serverObject.BeginDelayVendorDaemonReread(entertainer, data, callbackMethod);
+            }
+            else if (pType == ProgressType.Processing)
+            {
+                helper = serverObject.BeginProcessing(entertainer, data, callback1, callbackMethod);
+            }
+            else if (pType == ProgressType.RestartingService)
+            {
+                helper = serverObject.BeginRestartingService(entertainer, data, callbackMethod);
+            }
+            else if (pType == ProgressType.ServerLicenses)
+            {
+                helper = serverObject.BeginLoadHybridLicenses(entertainer, data, callbackMethod);
+            }
+            else if(pType == ProgressType.ReadingOptionFile)
+            {
+                helper = serverObject.BeginReadoptionFile(entertainer, data, callbackMethod);
+            }
+            else
+            {
+                helper = serverObject.BeginLoad(entertainer, data, callbackMethod);
+            }
+            
+            bool finished2 = helper.CompletedSynchronously;
+        }
+
+        /// <summary>
+        /// Runs on the thread-pool thread that did the work. If the work threw, EndLoad rethrows it
+        /// and Finished is never reached, so the window stays open.
+        /// </summary>
+        public void FinishedWork(IAsyncResult asyncResult)
+        {
+            LoadingEntertainer entertainer = serverObject.EndLoad(asyncResult);
+            entertainer.Finished();
+        }
+
+    }
+}
