@@ -1,6 +1,5 @@
 namespace JaldeMex.LicenseManager.Utility
 {
-	using JaldeMex.ActivationBrick.ProtectionLib;
 	using System.Security.Permissions;
 	using JaldeMex.LicenseManager.Utility.Properties;
 	using System.Resources;

@@ -573,6 +573,102 @@ namespace JaldeMex.LicenseManager.Utility
 		/// <summary>
 		/// Request file path is not valid.
 		/// </summary>
-		InvalidRequestFilePath
+		InvalidRequestFilePath,
+
+		/// <summary>
+		/// The activation brick could not send the request.
+		/// </summary>
+		BrickSendFailed,
+
+		/// <summary>
+		/// The activation id is already used by a disabled product.
+		/// </summary>
+		DuplicateActivationIdOnDisabledProduct
+	}
+
+	/// <summary>
+	/// The tasks the utility performs on licenses.
+	/// </summary>
+	public enum UtilityTask
+	{
+		None,
+		Activate,
+		Return,
+		Repair,
+		Update,
+		Complete,
+		Detach
+	}
+
+	/// <summary>
+	/// The languages of the tool; each value is the LCID of its culture.
+	/// </summary>
+	[TypeConverter(typeof(ToolLanguageConverter))]
+	public enum ToolLanguage
+	{
+		Undefined = 0,
+		English = 1033,
+		German = 1031,
+		French = 1036,
+		Spanish = 1034,
+		Italian = 1040,
+		Portuguese = 1046,
+		Chinese = 2052,
+		Japanese = 1041,
+		Korean = 1042,
+		Russian = 1049,
+		Turkish = 1055
+	}
+
+	/// <summary>
+	/// The state of a license.
+	/// </summary>
+	[TypeConverter(typeof(LicenseStateConverter))]
+	public enum LicenseState
+	{
+		Undefined,
+		Enabled,
+		Disabled,
+		Expired,
+		Untrusted,
+		Borrowed
+	}
+
+	/// <summary>
+	/// The type of a license.
+	/// </summary>
+	[TypeConverter(typeof(LicenseTypeConverter))]
+	public enum LicenseType
+	{
+		Undefined,
+		Permanent,
+		Limited,
+		NodeLocked,
+		Server
+	}
+
+	/// <summary>
+	/// The work a loading animation waits for.
+	/// </summary>
+	public enum ProgressType
+	{
+		Loading,
+		Connecting,
+		ConnectingOnLoad,
+		Delaying,
+		Processing,
+		RestartingService,
+		ServerLicenses,
+		ReadingOptionFile
+	}
+
+	/// <summary>
+	/// Status ids of the activation server telling that the information already exists.
+	/// </summary>
+	public enum StatusCode
+	{
+		WebRegistrationAlreadyExist = 7401,
+		PdfRegistrationAlreadyExist = 7402,
+		WebUpdateInfoAlreadyExist = 7403
 	}
 }

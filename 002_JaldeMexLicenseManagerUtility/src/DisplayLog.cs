@@ -15,7 +15,7 @@ namespace JaldeMex.LicenseManager.Utility
     /// </summary>
     public partial class DisplayLog : Form
     {
-        private readonly string _licenseRegKeyName = string.Format(CultureInfo.InvariantCulture,
+        private static readonly string _licenseRegKeyName = string.Format(CultureInfo.InvariantCulture,
             "Software\\JaldeMex\\{0}\\{1}\\License", "Floating License Manager",
             "02.09");
 
@@ -202,7 +202,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// Gets the log file path.
         /// </summary>
         /// <value>The log file path.</value>
-        public string LogPath
+        public static string LogPath
         {
             get
             {

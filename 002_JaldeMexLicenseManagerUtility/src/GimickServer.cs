@@ -135,7 +135,7 @@ namespace JaldeMex.LicenseManager.Utility
                     data.SessionStatus = data.PrepareUpdateRequest();
                 }
 
-                if (data.SessionStatus == SCastatus.Success)
+                if (data.SessionStatus == ErrorState.Success)
                 {
                     entertainer.SetGimmickText(ProgressType.Processing);
                     data.SessionStatus = data.SendAndProcessRequest(callback);

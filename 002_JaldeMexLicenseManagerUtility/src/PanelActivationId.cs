@@ -10,7 +10,6 @@ using System.Globalization;
 using System.Media;
 using System.Net.NetworkInformation;
 using JaldeMex.LicenseManager.Utility.Properties;
-using JaldeMex.LicenseManager.ExternalComm;
 
 namespace JaldeMex.LicenseManager.Utility
 {

@@ -109,7 +109,7 @@ namespace JaldeMex.LicenseManager.Utility
             session.LastTransactionStatus = String.Empty;
             session.LastSuccessTransactionStatus = String.Empty;
             
-            if (session.Method == ActivationMethod.OffBoard && session.SessionStatus == ErrorState.Success && completeAction)
+            if (session.Method == ActivationMethod.ByWeb && session.SessionStatus == ErrorState.Success && completeAction)
             {
                 RaiseEnableCancelEvent(false);
                 RaiseEnableHelpEvent(false);

@@ -1538,7 +1538,7 @@ namespace JaldeMex.LicenseManager.Utility
             switch (this.Method)
             {
                 case ActivationMethod.ByPortal:
-                    Sequence.Add(DialogId.XmlLocation);
+                    Sequence.Add(DialogId.Email);
                     Sequence.Add(DialogId.Instruction);
                     Sequence.Add(DialogId.Complete);
                     Sequence.Add(DialogId.Process);
@@ -1769,7 +1769,7 @@ namespace JaldeMex.LicenseManager.Utility
                 }
                 if ((line.FulfillmentType != FulfillmentType.Trial) &&
                     (line.FulfillmentType != FulfillmentType.CorporateTrial) &&
-                    (line.FulfillmentType != FulfillmentType.Unknown) &&
+                    (line.FulfillmentType != FulfillmentType.Undefined) &&
                     (line.ExpirationType.Equals("permanent", StringComparison.OrdinalIgnoreCase))
                    )
                 {

@@ -148,7 +148,7 @@ namespace JaldeMex.LicenseManager.Utility
 
             // below condition will help not to open the browser in the event subsequent event AddLicenseDataReadyCallback occurs.
             if (currentSession.UnregisteredLicenses.Count >= 1 && currentSession.Task == UtilityTask.Activate 
-                && currentSession.Method == UtilityMethod.Automatic && currentSession.SessionStatus == UtilityStatus.Success)
+                && currentSession.Method == ActivationMethod.ByWeb && currentSession.SessionStatus == ErrorState.Success)
             {
                 messageasperlanguage = actidproductname.ToString().TrimEnd(new[] { '\r', '\n' });
 
@@ -171,7 +171,7 @@ namespace JaldeMex.LicenseManager.Utility
                     // shown and the session state is cleared.
                     currentSession.SessionStatus = UtilityMail.ShowWebsite(saledUri.OriginalString);
 
-                    if (currentSession.SessionStatus != UtilityStatus.Success)
+                    if (currentSession.SessionStatus != ErrorState.Success)
                     {
                         UtilityMessage.Show(parentScreen, currentSession.StatusMessage, MessageBoxIcon.Error);
                         currentSession.ClearSessionState();
