@@ -177,11 +177,12 @@ namespace JaldeMex.LicenseManager.Utility
                 return;
             }
             history.Push(currentId);
-            // The sequence may have been rebuilt by the step; a step that left it goes on with
-            // the first step not yet shown.
+            // While no method is chosen the method comes first. The sequence may have been rebuilt
+            // by the step; a step that left it goes on with the first step not yet shown.
             IList<DialogId> sequence = session.Sequence;
             int index = sequence.IndexOf(currentId);
-            DialogId[] next = index >= 0 ? sequence.Skip(index + 1).Take(1).ToArray() : sequence.Where(step => !history.Contains(step)).Take(1).ToArray();
+            DialogId[] next = session.Method == ActivationMethod.Undefined && sequence.Contains(DialogId.Method) && currentId != DialogId.Method ? new[] { DialogId.Method }
+                : index >= 0 ? sequence.Skip(index + 1).Take(1).ToArray() : sequence.Where(step => !history.Contains(step)).Take(1).ToArray();
             if (next.Length == 0)
             {
                 Close();
