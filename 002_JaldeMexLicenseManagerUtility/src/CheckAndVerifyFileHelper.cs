@@ -26,11 +26,11 @@ namespace JaldeMex.LicenseManager.Utility
                 }
                 if (flag)
                 {
-                    blnIsCorrupted = true;
+                    blnIsCorrupted = false;
                 }
                 else
                 {
-                    blnIsCorrupted = false;
+                    blnIsCorrupted = true;
                 }
             }
             return blnIsCorrupted;

@@ -54,7 +54,7 @@ namespace LicenseManager.Tests
         {
             string folder = Path.Combine("JaldeMex Shared", product, "1");
             Directory.CreateDirectory(folder);
-            string file = Path.GetFullPath(Path.Combine(folder, "SC_" + fulfillmentId + ".asr"));
+            string file = Path.Combine(folder, "SC_" + fulfillmentId + ".asr");
             File.WriteAllText(file, "<Response><FulfillmentId>" + fulfillmentId + "</FulfillmentId><FulfillmentDictionary><Entries>"
                 + "<Entry><key>features</key><Value>INCREMENT SN=" + activationId + " PN=PN-1</Value></Entry>"
                 + "<Entry><key>ProductId</key><Value>Name=" + product + ";Version=2.1</Value></Entry>"
