@@ -472,6 +472,7 @@ namespace JaldeMex.LicenseManager.Utility
 					licenses = new TSLicenseInfo[size];
 					uiResult = this.BrickWrapper.ActGetServerTSLicenseInfo(ref licenses, ref size, strServerName, strServerPort);
 				}
+				this.WrapperResult = unchecked((int)uiResult);
 
 				if (uiResult == 0)
 				{

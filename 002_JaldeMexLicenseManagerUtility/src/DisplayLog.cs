@@ -250,7 +250,14 @@ namespace JaldeMex.LicenseManager.Utility
                 string tempFile = tempFile1;
                 using (FileStream fileStream = File.OpenRead(tempFile))
                 {
-                    fileStream.SetAccessControl(new FileSecurity(tempFile, AccessControlSections.Access));
+                    try
+                    {
+                        fileStream.SetAccessControl(new FileSecurity(tempFile, AccessControlSections.Access));
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        // Mono has no Windows access control lists; the copy keeps its own rights.
+                    }
 
                     using (StreamReader streamReader = new StreamReader(fileStream))
                     {

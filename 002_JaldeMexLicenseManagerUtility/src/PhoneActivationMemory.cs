@@ -242,10 +242,17 @@ namespace JaldeMex.LicenseManager.Utility
             destinationFile.Close();
 
             //Filesecurity is added to handle access denied exception(while accessing file from non-admin user in IT-Trusted env)
-            FileSecurity fileSecurity = File.GetAccessControl(destinationPath);
-            SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-            fileSecurity.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
-            File.SetAccessControl(destinationPath, fileSecurity);
+            try
+            {
+                FileSecurity fileSecurity = File.GetAccessControl(destinationPath);
+                SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                fileSecurity.AddAccessRule(new FileSystemAccessRule(everyone, FileSystemRights.FullControl, AccessControlType.Allow));
+                File.SetAccessControl(destinationPath, fileSecurity);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Mono has no Windows access control lists.
+            }
             File.SetAttributes(destinationPath, File.GetAttributes(destinationPath) | FileAttributes.Hidden);
         }
 
@@ -257,10 +264,17 @@ namespace JaldeMex.LicenseManager.Utility
 
             using (FileStream sourceFile = File.OpenRead(sourcePath))
             {
-                sourceFile.SetAccessControl(new FileSecurity(sourcePath, AccessControlSections.Access));
                 using (FileStream destinationFile = File.Create(destinationPath))
                 {
-                    destinationFile.SetAccessControl(new FileSecurity(destinationPath, AccessControlSections.Access));
+                    try
+                    {
+                        sourceFile.SetAccessControl(new FileSecurity(sourcePath, AccessControlSections.Access));
+                        destinationFile.SetAccessControl(new FileSecurity(destinationPath, AccessControlSections.Access));
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        // Mono has no Windows access control lists.
+                    }
                     using (GZipStream decompressionStream = new GZipStream(sourceFile, CompressionMode.Decompress))
                     {
                         int theByte = -1;

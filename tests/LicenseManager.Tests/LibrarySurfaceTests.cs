@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ActBrickDotNetWrapper;
+using JaldeMex.LicenseManager.Utility;
+using Xunit;
+
+namespace LicenseManager.Tests
+{
+    public class LibrarySurfaceTests
+    {
+        [Fact]
+        public void OptionFileIsReadFromTheServersServiceAndAFailedReadKeepsTheLines()
+        {
+            using (new TestEnvironment())
+            using (SessionData session = new SessionData())
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(OptionFileHost.OptionsFile));
+                File.WriteAllText(OptionFileHost.OptionsFile, "INCLUDE f1 USER alice\r\n\r\nMAX 2 f2 USER bob\r\n");
+                using (new OptionFileHost(27012))
+                {
+                    Assert.Equal(ErrorState.Success, session.ReadOptionFileFromServer("127.0.0.1", session));
+                }
+                Assert.Equal(new[] { "INCLUDE f1 USER alice", "MAX 2 f2 USER bob" }, session.OptionFileContentFormattedAsList);
+
+                // Nothing listens now: the earlier lines stay.
+                session.ReadOptionFileFromServer("127.0.0.1", session);
+                Assert.Equal(2, session.OptionFileContentFormattedAsList.Count);
+            }
+        }
+
+        [Fact]
+        public void TheLogShowsItsLinesThroughTheThreeFilters()
+        {
+            File.Delete(DisplayLog.LogPath);
+            Program.CreateProgressLog("an error", "ERR");
+            Program.CreateProgressLog("a warning", "WAR");
+            Program.CreateProgressLog("some information", "INF");
+            using (TestEnvironment environment = new TestEnvironment())
+            using (DisplayLog log = new DisplayLog())
+            {
+                log.Show();
+                environment.Pump();
+                ComboBox display = TestEnvironment.Field<ComboBox>(log, "cbxDisplay");
+                TextBox text = TestEnvironment.Field<TextBox>(log, "tbxLog");
+                List<int> counts = new List<int>();
+                for (int filter = 0; filter < 3; filter++)
+                {
+                    display.SelectedIndex = filter;
+                    environment.Pump();
+                    counts.Add(text.Lines.Count(line => line.Length > 0));
+                }
+                Assert.Equal(new[] { 1, 2, 3 }, counts);
+
+            }
+        }
+
+        [Fact]
+        public void TheDaemonLogGivesTheLatestRereadTime()
+        {
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "JaldeMex/Floating License Manager/FLEXnet Publisher License Server Manager/logs/schneide.log");
+            Directory.CreateDirectory(Path.GetDirectoryName(log));
+            File.WriteAllText(log, "10:00:00 (schneide) Reread time: Mon Dec 14 2026 10:00:00\n10:05:00 (schneide) Reread time: Mon Dec 14 2026 12:30:45\n10:06:00 (schneide) Reread time: Mon Dec 14 2026 11:00:00\n");
+            Assert.Equal(new DateTime(2026, 12, 14, 12, 30, 45), UtilityFunctions.ReadVendorDaemonLogForLastReread());
+            File.Delete(log);
+            Assert.Equal(DateTime.MinValue, UtilityFunctions.ReadVendorDaemonLogForLastReread());
+        }
+
+        [Fact]
+        public void PhoneActivationsAreRememberedAcrossSaveAndLoad()
+        {
+            PhoneActivationMemory.Add(new PhoneActivationInfo { FulfillmentId = "F-PHONE", ActivationId = TestEnvironment.ValidId, ProductName = "Designer" });
+            Assert.True(PhoneActivationMemory.SaveList());
+            PhoneActivationMemory.DeleteInfo("F-PHONE");
+            Assert.Null(PhoneActivationMemory.GetInfo("F-PHONE"));
+
+            PhoneActivationMemory.LoadList();
+            Assert.Equal(TestEnvironment.ValidId, PhoneActivationMemory.GetInfo("F-PHONE-2").ActivationId);
+            PhoneActivationMemory.DeleteInfo("F-PHONE");
+            PhoneActivationMemory.SaveList();
+        }
+
+        [Fact]
+        public void ServerSettingsAreSavedAndReadBack()
+        {
+            LicenseServerCollection servers = new LicenseServerCollection
+            {
+                new LicenseServer { AddressName = "alpha", Port = "27000", Portal = "8090" },
+                new LicenseServer { AddressName = "beta", Port = "27001", Portal = "8090" },
+            };
+            // The installer creates the key; the settings are saved only into it.
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\JaldeMex\\Common\\License").Dispose();
+            Settings.General.SaveServerSettings(servers);
+            Assert.Equal(new[] { "alpha:27000", "beta:27001" }, Settings.General.GetServerSettings().Select(s => s.DisplayName));
+        }
+
+        [Fact]
+        public void FileIntegrityAndSignatureChecks()
+        {
+            string file = typeof(LibrarySurfaceTests).Assembly.Location;
+            Assert.False(CheckAndVerifyFileHelper.CheckFileIsCorruptedOrNot(file));
+            Assert.Throws<FileNotFoundException>(() => CheckAndVerifyFileHelper.CheckFileIsCorruptedOrNot(file + ".missing"));
+        }
+
+        [Fact]
+        public void ServerCallsAreRefusedAndKeepTheState()
+        {
+            using (new TestEnvironment())
+            using (SessionData session = new SessionData())
+            {
+                session.CheckInternetConnection();
+                Assert.False(session.IsConnected);
+                Assert.Equal(ErrorState.BrickFailed, session.RefreshOfflineLicenses("127.0.0.1", "27000"));
+                Assert.Empty(session.OfflineAvailableLicenses);
+                Assert.False(session.CheckServerConnection("127.0.0.1"));
+
+                UtilityLineItemInformation.GetUnregisteredLicenses(new[] { TestEnvironment.ValidId }, session);
+                Assert.Empty(session.UnregisteredLicenses);
+            }
+        }
+
+        [Fact]
+        public void DeletingAFulfillmentRemovesItFromStorage()
+        {
+            using (new TestEnvironment())
+            using (SessionData session = new SessionData())
+            {
+                BrickStore.AddLicense(TestEnvironment.License("F-DEL", TestEnvironment.ValidId));
+                session.ReloadLicenses();
+                Assert.Equal(ErrorState.Success, session.DeleteFulfillment(session.LocalLicenses.Single()));
+                session.ReloadLicenses();
+                Assert.Empty(session.LocalLicenses);
+                Assert.Equal(ErrorState.BrickFailed, session.DeleteFulfillment(new LicenseData { FulfillmentId = "F-DEL" }));
+            }
+        }
+
+        [Fact]
+        public void DialogsShowTheirQuestionChoicesAndReminders()
+        {
+            using (TestEnvironment environment = new TestEnvironment())
+            using (ComboBox choices = new ComboBox())
+            {
+                choices.Items.AddRange(new object[] { "Return", "Transfer" });
+                using (DisplayQuestion question = new DisplayQuestion("Question", "What now?", choices.Items, 1))
+                {
+                    Assert.Equal(1, question.SelectedIndex);
+                }
+                using (AssignLicenseDialog reminder = new AssignLicenseDialog(FormType.AssignLicenseReminder))
+                {
+                    Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
+                    reminder.AssignLicenseReminder("Register", TestEnvironment.ValidId, "Proceed", "Close", new Uri("http://127.0.0.1/s"), new Uri("http://127.0.0.1/long"));
+                    string text = TestEnvironment.Field<RichTextBox>(reminder, "richTextBox1").Text;
+                    Assert.Contains("These activation IDs are not registered yet", text);
+                    Assert.Contains("http://127.0.0.1/s", text);
+                }
+            }
+        }
+    }
+}
