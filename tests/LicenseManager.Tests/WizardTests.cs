@@ -29,6 +29,9 @@ namespace LicenseManager.Tests
             using (TestEnvironment environment = new TestEnvironment())
             {
                 WizardDriver wizard = StartPortalActivation(environment);
+                wizard.Click(ButtonTag.Back);
+                Assert.Equal(TestEnvironment.ValidId, wizard.Control<DataGridView>("IdGrid").Rows[0].Cells[0].Value);
+                wizard.Click(ButtonTag.Next);
                 string requestFile = Path.Combine(environment.Folder, "MyRequest.xml");
                 wizard.Control<TextBox>("textInput").Text = requestFile;
                 wizard.Click(ButtonTag.Next);
