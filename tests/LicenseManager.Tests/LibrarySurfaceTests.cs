@@ -65,6 +65,19 @@ namespace LicenseManager.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(log));
             File.WriteAllText(log, "10:00:00 (schneide) Reread time: Mon Dec 14 2026 10:00:00\n10:05:00 (schneide) Reread time: Mon Dec 14 2026 12:30:45\n10:06:00 (schneide) Reread time: Mon Dec 14 2026 11:00:00\n");
             Assert.Equal(new DateTime(2026, 12, 14, 12, 30, 45), UtilityFunctions.ReadVendorDaemonLogForLastReread());
+
+            // The wait ends at once when the daemon reread after the change, else at the 30 s cap.
+            using (new TestEnvironment())
+            using (SessionData session = new SessionData())
+            {
+                session.LastTSChangeTime = new DateTime(2026, 12, 14, 12, 0, 0);
+                new GimickServer().DelayVendorDaemonReRead(null, session, false);
+                Assert.Equal(0, session.TotalWaitTime);
+                session.LastTSChangeTime = new DateTime(2026, 12, 14, 13, 0, 0);
+                session.TotalWaitTime = 29000;
+                new GimickServer().DelayVendorDaemonReRead(null, session, false);
+                Assert.Equal(30000, session.TotalWaitTime);
+            }
             File.Delete(log);
             Assert.Equal(DateTime.MinValue, UtilityFunctions.ReadVendorDaemonLogForLastReread());
         }
