@@ -148,13 +148,13 @@ namespace ActBrickDotNetWrapper
 
         public uint ActGetTSLicenseInfo(ref TSLicenseInfo[] licenses, ref uint size)
         {
-            List<TSLicenseInfo> all = BrickStore.Update(state => state.Licenses);
+            List<TSLicenseInfo> all = BrickStore.Query(state => state.Licenses);
             return Fill(all, ref licenses, ref size, ErrBufferTooSmall);
         }
 
         public uint ActCTGetStoredRequests(ref CTStoredRequestInfo[] requests, ref uint size)
         {
-            List<CTStoredRequestInfo> all = BrickStore.Update(state => state.Requests)
+            List<CTStoredRequestInfo> all = BrickStore.Query(state => state.Requests)
                 .Select(r => new CTStoredRequestInfo { RequestReference = r.Reference }).ToList();
             return Fill(all, ref requests, ref size, ErrStoredBufferTooSmall);
         }
@@ -177,7 +177,7 @@ namespace ActBrickDotNetWrapper
                 current = new StoredRequestRecord { Reference = reference };
                 return 0;
             }
-            current = BrickStore.Update(state => state.Requests.FirstOrDefault(r => r.Reference == reference));
+            current = BrickStore.Query(state => state.Requests.FirstOrDefault(r => r.Reference == reference));
             return current == null ? ErrRequestNotFound : 0;
         }
 
@@ -206,7 +206,7 @@ namespace ActBrickDotNetWrapper
             {
                 return ErrInvalidArgument;
             }
-            if (mustBeInstalled && !BrickStore.Update(state => state.Licenses.Any(l => l.FulfillmentId == id)))
+            if (mustBeInstalled && !BrickStore.Query(state => state.Licenses.Any(l => l.FulfillmentId == id)))
             {
                 return ErrNotInstalled;
             }
@@ -334,7 +334,7 @@ namespace ActBrickDotNetWrapper
 
         public uint ActSCGetPendingRequest(string asrFile, ref EnumShortCodeActionType action, ref string code)
         {
-            PendingShortCode pending = BrickStore.Update(state => state.Pending.FirstOrDefault(p => p.AsrFile == asrFile));
+            PendingShortCode pending = BrickStore.Query(state => state.Pending.FirstOrDefault(p => p.AsrFile == asrFile));
             if (pending == null)
             {
                 return ErrNoPending;

@@ -95,6 +95,15 @@ namespace ActBrickDotNetWrapper
             get { lock (Sync) { return Read<BrickSettings>("settings.xml"); } }
         }
 
+        /// <summary>Reads the storage.</summary>
+        public static T Query<T>(Func<BrickState, T> read)
+        {
+            lock (Sync)
+            {
+                return read(Read<BrickState>("storage.xml"));
+            }
+        }
+
         /// <summary>Reads the storage, lets change alter it and writes it back.</summary>
         public static T Update<T>(Func<BrickState, T> change)
         {
