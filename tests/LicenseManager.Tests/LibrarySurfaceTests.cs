@@ -54,7 +54,6 @@ namespace LicenseManager.Tests
                     counts.Add(text.Lines.Count(line => line.Length > 0));
                 }
                 Assert.Equal(new[] { 1, 2, 3 }, counts);
-
             }
         }
 
