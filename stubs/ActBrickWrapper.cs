@@ -23,6 +23,7 @@ namespace ActBrickDotNetWrapper
         public const uint ErrInvalidArgument = 0x80000A05;
         public const uint ErrFile = 0x80000A06;
         public const uint ErrNoPending = 0x80000A07;
+        public const uint ErrPendingExists = 0x80000A08;
         public const uint ErrServerRefused = 0x80000D01;
         public const uint ErrResponseRejected = 0x80000D02;
         public const uint ErrServerUnreachable = 0x80000D03;
@@ -40,6 +41,7 @@ namespace ActBrickDotNetWrapper
             { ErrInvalidArgument & 0xFFFF, new[] { "E_INVALID_ARGUMENT", "An argument is missing or invalid." } },
             { ErrFile & 0xFFFF, new[] { "E_FILE", "The file cannot be read or written." } },
             { ErrNoPending & 0xFFFF, new[] { "E_NO_PENDING_REQUEST", "No short code request is pending." } },
+            { ErrPendingExists & 0xFFFF, new[] { "E_PENDING_REQUEST_EXISTS", "A short code request is already pending for this product." } },
             { ErrServerRefused & 0xFFFF, new[] { "E_SERVER_REFUSED", "The licence server refused the request." } },
             { ErrResponseRejected & 0xFFFF, new[] { "E_RESPONSE_REJECTED", "The licence server's response was rejected." } },
             { ErrServerUnreachable & 0xFFFF, new[] { "E_SERVER_UNREACHABLE", "The licence server cannot be reached." } },
@@ -302,7 +304,7 @@ namespace ActBrickDotNetWrapper
         }
 
         /// <summary>Makes a short code from the action, fulfillment ID and machine and keeps it as
-        /// the pending request of the ASR file.</summary>
+        /// the pending request of the ASR file; refused while that file has one.</summary>
         public uint ActSCCreateRequest(EnumShortCodeActionType action, string asrFile, string fulfillmentId, ref string shortCode)
         {
             if (string.IsNullOrEmpty(asrFile) || string.IsNullOrEmpty(fulfillmentId))
@@ -316,14 +318,20 @@ namespace ActBrickDotNetWrapper
             }
             string digits = string.Concat(hash.Take(20).Select(b => (b % 10).ToString()));
             string code = string.Join("-", Enumerable.Range(0, 4).Select(i => digits.Substring(i * 5, 5)));
-            BrickStore.Update(state =>
+            uint result = BrickStore.Update(state =>
             {
-                state.Pending.RemoveAll(p => p.AsrFile == asrFile);
+                if (state.Pending.Any(p => p.AsrFile == asrFile))
+                {
+                    return ErrPendingExists;
+                }
                 state.Pending.Add(new PendingShortCode { AsrFile = asrFile, Action = action, Code = code });
-                return 0;
+                return 0u;
             });
-            shortCode = code;
-            return 0;
+            if (result == 0)
+            {
+                shortCode = code;
+            }
+            return result;
         }
 
         /// <summary>A response code comes from the licence server, which is not rebuilt: refused.</summary>

@@ -9,7 +9,9 @@ runner=$(ls -d "$(dotnet nuget locals global-packages -l | sed 's/^global-packag
 results=$(mktemp)
 cd tests/LicenseManager.Tests/bin/Release/net48
 status=0
-MONO_IOMAP=all xvfb-run -a mono "$runner/xunit.console.exe" LicenseManager.Tests.dll -parallel none -noshadow -xml "$results" || status=$?
+# The tests get a registry of their own: Mono keeps machine keys under MONO_REGISTRY_PATH, user keys under $HOME.
+registry=$(mktemp -d)
+MONO_REGISTRY_PATH="$registry/machine" HOME="$registry" MONO_IOMAP=all xvfb-run -a mono "$runner/xunit.console.exe" LicenseManager.Tests.dll -parallel none -noshadow -xml "$results" || status=$?
 total=$(grep -o 'total="[0-9]*"' "$results" | head -1 | tr -dc 0-9)
 failed=$(grep -o 'failed="[0-9]*"' "$results" | head -1 | tr -dc 0-9)
 echo "$((total - failed)) passed, $failed failed"

@@ -144,7 +144,7 @@ namespace JaldeMex.LicenseManager.Utility
 
             richTextBox1.Rtf = richTextBox1.Rtf.Replace("<AssignLicenseLink>", shortUri.OriginalString);
 
-            richTextBox1.SelectAll();
+            richTextBox1.Select(0, richTextBox1.TextLength);
             richTextBox1.Rtf = richTextBox1.SelectedRtf;
 
             richTextBox1.ReadOnly = true;
@@ -296,7 +296,7 @@ namespace JaldeMex.LicenseManager.Utility
             AutoScaleDimensions = new SizeF(8F, 16F);
             AutoScaleMode = AutoScaleMode.Font;
             AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            AutoSizeMode = AutoSizeMode.GrowOnly;
             CancelButton = button1;
             ClientSize = new Size(666, 166);
             Controls.Add(panel1);

@@ -20,13 +20,14 @@ namespace JaldeMex.LicenseManager.Utility
 
         public CommandLineClass(string[] args)
         {
-            Used = args.Length > 0;
             bool anyMethod = false;
             foreach (string arg in args)
             {
                 int colon = arg.IndexOf(':');
                 string name = (colon < 0 ? arg : arg.Substring(0, colon)).ToLowerInvariant();
                 string value = colon < 0 ? string.Empty : arg.Substring(colon + 1);
+                // Language and expert mode alone leave the command line unused.
+                Used |= name != "/lang" && name != "/expert";
                 switch (name)
                 {
                     case "/task":
@@ -79,7 +80,22 @@ namespace JaldeMex.LicenseManager.Utility
                         }
                         break;
                     case "/lang":
-                        Language = (ToolLanguage)TypeDescriptor.GetConverter(typeof(ToolLanguage)).ConvertFromString(value);
+                        ToolLanguage language = ToolLanguage.Undefined;
+                        try
+                        {
+                            language = (ToolLanguage)TypeDescriptor.GetConverter(typeof(ToolLanguage)).ConvertFromString(value);
+                        }
+                        catch (Exception exception) when (exception is FormatException || exception is ArgumentException)
+                        {
+                        }
+                        if (language != ToolLanguage.Undefined && Enum.IsDefined(typeof(ToolLanguage), language))
+                        {
+                            Language = language;
+                        }
+                        else
+                        {
+                            SetError(CommandLineError.UnknownOption, Properties.ErrorMessage.InvalidCommandLine + " " + arg);
+                        }
                         break;
                     case "/expert":
                         ExpertMode = true;

@@ -462,7 +462,7 @@ namespace JaldeMex.LicenseManager.Utility
                 string lastText = tbxLog.Lines[pos - 1];
                 string today = DateTime.Now.ToString("MM-dd-yyyy", CultureInfo.InvariantCulture);
 
-                if (lastText.StartsWith(today, StringComparison.OrdinalIgnoreCase))
+                if (lastText.IndexOf(today, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     contained = true;
                 }

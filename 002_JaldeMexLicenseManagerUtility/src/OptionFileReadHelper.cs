@@ -66,6 +66,8 @@ namespace JaldeMex.LicenseManager.Utility
                         {
                             if (result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(milliSeconds), false))
                             {
+                                // A refused connection completes too; it throws here.
+                                client.EndConnect(result);
                                 return i;
                             }
                         }

@@ -49,8 +49,8 @@ namespace JaldeMex.LicenseManager.Utility
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(ActivationMethod));
             foreach (ActivationMethod method in data.MethodsAllowed)
             {
-                // The web needs a connection to the licence server.
-                if (method == ActivationMethod.ByWeb && (!data.IsConnected || Settings.User.ForceOfflineMethods))
+                // The web needs a connection to the licence server, unless it is the only method allowed.
+                if (method == ActivationMethod.ByWeb && data.MethodsAllowed.Count > 1 && (!data.IsConnected || Settings.User.ForceOfflineMethods))
                 {
                     continue;
                 }
@@ -59,12 +59,12 @@ namespace JaldeMex.LicenseManager.Utility
                     Text = converter.ConvertToString(method),
                     Tag = method,
                     AutoSize = true,
-                    Checked = method == data.Method
+                    Checked = method == data.Method || data.MethodsAllowed.Count == 1
                 };
                 radio.CheckedChanged += (sender, e) => RaiseEnableEvent(true);
                 tableLayoutPanel1.Controls.Add(radio);
             }
-            RaiseEnableEvent(data.Method != ActivationMethod.Undefined && data.MethodsAllowed.Contains(data.Method));
+            RaiseEnableEvent(data.MethodsAllowed.Count == 1 || data.MethodsAllowed.Contains(data.Method));
             return ErrorState.Success;
         }
 

@@ -33,8 +33,8 @@ namespace JaldeMex.LicenseManager.Utility
             {
                 UpdateWorkType(data);
             }
-            labelInstruct.Text = data.Task == UtilityTask.Activate ? Resources.CompleteActivateByPhone
-                : data.Task == UtilityTask.Return ? Resources.CompleteReturnByPhone : Resources.CompleteUpdateByPhone;
+            labelInstruct.Text = data.Task == UtilityTask.Update ? Resources.CompleteUpdateByPhone
+                : data.Task == UtilityTask.Return ? Resources.CompleteReturnByPhone : Resources.CompleteActivateByPhone;
             UpdateStatusBackButton(data);
             return ErrorState.Success;
         }

@@ -43,6 +43,7 @@ namespace JaldeMex.LicenseManager.Utility
                         if (license != null)
                         {
                             session.Products.Add(license);
+                            session.SelectedProduct = license;
                         }
                     }
                     if (session.Products.Count == 0)
@@ -65,7 +66,7 @@ namespace JaldeMex.LicenseManager.Utility
         {
             DateTime now = DateTime.Now;
             int week = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-            string entry = string.Join(",", "CW" + week.ToString("00", CultureInfo.InvariantCulture), now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            string entry = string.Join(",", "CW" + week.ToString("00", CultureInfo.InvariantCulture), now.ToString("MM-dd-yyyy", CultureInfo.InvariantCulture),
                 now.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture), level, "LicenseManagerUtility", Thread.CurrentThread.ManagedThreadId.ToString(CultureInfo.InvariantCulture),
                 (message ?? string.Empty).Replace(Environment.NewLine, " "));
             lock (LogLock)

@@ -294,12 +294,11 @@ namespace JaldeMex.LicenseManager.Utility
                 {
                     using (StreamReader streamreader = new StreamReader(filestream))
                     {
-                        // Pulls only the date part, dropping the weekday; "MMM dd yyyy HH:mm:ss"
-                        // then needs two-digit time parts, so a one-digit hour makes ParseExact
-                        // throw FormatException, which none of the catches handle.
+                        // Pulls only the date part, dropping the weekday; "H:m:s" takes the one- or
+                        // two-digit time parts the pattern accepts.
                         Regex dateRegex = new Regex(@"[a-zA-Z]{3} [0-9]{2} [0-9]{4} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2}");
 
-                        List<DateTime> rereadDateTimes = Regex.Matches(streamreader.ReadToEnd(), @"Reread time: [a-zA-Z]{3} [a-zA-Z]{3} [0-9]{2} [0-9]{4} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2}").Cast<Match>().Select(match => match.Value).ToList().Select(item => DateTime.ParseExact(dateRegex.Match(item).Value, "MMM dd yyyy HH:mm:ss", CultureInfo.InvariantCulture)).ToList();
+                        List<DateTime> rereadDateTimes = Regex.Matches(streamreader.ReadToEnd(), @"Reread time: [a-zA-Z]{3} [a-zA-Z]{3} [0-9]{2} [0-9]{4} [0-9]{1,2}:[0-9]{1,2}:[0-9]{1,2}").Cast<Match>().Select(match => match.Value).ToList().Select(item => DateTime.ParseExact(dateRegex.Match(item).Value, "MMM dd yyyy H:m:s", CultureInfo.InvariantCulture)).ToList();
 
                         if (rereadDateTimes.Count > 0)
                         {

@@ -95,6 +95,9 @@ namespace LicenseManager.Tests
                 Assert.Equal(ErrorState.Success, session.CreateShortCodeRequest(product, EnumShortCodeActionType.ActivateNewAccumulatdServLicense));
                 Assert.Matches("^[0-9]{5}(-[0-9]{5}){3}$", product.ShortCode);
 
+                // While one is pending, a new request is refused and the pending one stays.
+                Assert.Equal(ErrorState.BrickFailed, session.CreateShortCodeRequest(new LicenseData(product.AsrFile), EnumShortCodeActionType.ActionTypeLicenseReturn));
+                Assert.Contains("E_PENDING_REQUEST_EXISTS", session.StatusMessage);
                 string pending = string.Empty;
                 Assert.Equal(EnumShortCodeActionType.ActivateNewAccumulatdServLicense, session.GetPendingRequest(product, ref pending));
                 Assert.Equal(product.ShortCode, pending);

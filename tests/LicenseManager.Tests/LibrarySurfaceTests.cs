@@ -29,6 +29,14 @@ namespace LicenseManager.Tests
                 // Nothing listens now: the earlier lines stay.
                 session.ReadOptionFileFromServer("127.0.0.1", session);
                 Assert.Equal(2, session.OptionFileContentFormattedAsList.Count);
+
+                // A refused port is passed over: the service is found on the next one.
+                File.WriteAllText(OptionFileHost.OptionsFile, "EXCLUDE f3 USER carol\r\n");
+                using (new OptionFileHost(27013))
+                {
+                    Assert.Equal(ErrorState.Success, session.ReadOptionFileFromServer("127.0.0.1", session));
+                }
+                Assert.Equal(new[] { "EXCLUDE f3 USER carol" }, session.OptionFileContentFormattedAsList);
             }
         }
 
@@ -54,6 +62,10 @@ namespace LicenseManager.Tests
                     counts.Add(text.Lines.Count(line => line.Length > 0));
                 }
                 Assert.Equal(new[] { 1, 2, 3 }, counts);
+
+                text.ContextMenuStrip.Show(text, System.Drawing.Point.Empty);
+                environment.Pump();
+                Assert.True(TestEnvironment.Field<ToolStripMenuItem>(log, "_selectTodayItem").Enabled);
             }
         }
 
@@ -62,8 +74,8 @@ namespace LicenseManager.Tests
         {
             string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "JaldeMex/Floating License Manager/FLEXnet Publisher License Server Manager/logs/schneide.log");
             Directory.CreateDirectory(Path.GetDirectoryName(log));
-            File.WriteAllText(log, "10:00:00 (schneide) Reread time: Mon Dec 14 2026 10:00:00\n10:05:00 (schneide) Reread time: Mon Dec 14 2026 12:30:45\n10:06:00 (schneide) Reread time: Mon Dec 14 2026 11:00:00\n");
-            Assert.Equal(new DateTime(2026, 12, 14, 12, 30, 45), UtilityFunctions.ReadVendorDaemonLogForLastReread());
+            File.WriteAllText(log, "10:00:00 (schneide) Reread time: Mon Dec 14 2026 10:00:00\n10:05:00 (schneide) Reread time: Mon Dec 14 2026 12:30:45\n10:06:00 (schneide) Reread time: Mon Dec 14 2026 11:00:00\n9:05:07 (schneide) Reread time: Tue Dec 15 2026 9:05:07\n");
+            Assert.Equal(new DateTime(2026, 12, 15, 9, 5, 7), UtilityFunctions.ReadVendorDaemonLogForLastReread());
 
             // The wait ends at once when the daemon reread after the change, else at the 30 s cap.
             using (new TestEnvironment())
@@ -72,7 +84,7 @@ namespace LicenseManager.Tests
                 session.LastTSChangeTime = new DateTime(2026, 12, 14, 12, 0, 0);
                 new GimickServer().DelayVendorDaemonReRead(null, session, false);
                 Assert.Equal(0, session.TotalWaitTime);
-                session.LastTSChangeTime = new DateTime(2026, 12, 14, 13, 0, 0);
+                session.LastTSChangeTime = new DateTime(2026, 12, 15, 13, 0, 0);
                 session.TotalWaitTime = 29000;
                 new GimickServer().DelayVendorDaemonReRead(null, session, false);
                 Assert.Equal(30000, session.TotalWaitTime);
@@ -160,13 +172,28 @@ namespace LicenseManager.Tests
                 {
                     Assert.Equal(1, question.SelectedIndex);
                 }
-                using (AssignLicenseDialog reminder = new AssignLicenseDialog(FormType.AssignLicenseReminder))
+                using (AssignLicenseDialog register = new AssignLicenseDialog(FormType.RegisterLicenseDialog))
+                using (AssignLicenseDialog assign = new AssignLicenseDialog(FormType.AssignLicenseReminder))
+                using (AssignLicenseDialog deny = new AssignLicenseDialog(FormType.ReturnReminder))
                 {
                     Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
-                    reminder.AssignLicenseReminder("Register", TestEnvironment.ValidId, "Proceed", "Close", new Uri("http://127.0.0.1/s"), new Uri("http://127.0.0.1/long"));
-                    string text = TestEnvironment.Field<RichTextBox>(reminder, "richTextBox1").Text;
-                    Assert.Contains("These activation IDs are not registered yet", text);
-                    Assert.Contains("http://127.0.0.1/s", text);
+                    Uri shortUri = new Uri("http://127.0.0.1/s");
+                    register.RegisterLicenseDialog("Assign", "Licences", System.Drawing.SystemIcons.Information, "Proceed", "Close", shortUri, shortUri);
+                    assign.AssignLicenseReminder("Register", TestEnvironment.ValidId, "Proceed", "Close", shortUri, shortUri);
+                    deny.ReturnReminder("Return denied", "Seat in use", "OK", shortUri, shortUri);
+                    Dictionary<AssignLicenseDialog, string> bodies = new Dictionary<AssignLicenseDialog, string>
+                    {
+                        { register, "Assign your licences" }, { assign, "These activation IDs are not registered yet" }, { deny, "Seat in use" },
+                    };
+                    foreach (KeyValuePair<AssignLicenseDialog, string> reminder in bodies)
+                    {
+                        reminder.Key.Show();
+                        environment.Pump();
+                        RichTextBox body = TestEnvironment.Field<RichTextBox>(reminder.Key, "richTextBox1");
+                        Assert.True(reminder.Key.ClientRectangle.Contains(reminder.Key.RectangleToClient(body.RectangleToScreen(body.ClientRectangle))), reminder.Value);
+                        Assert.Contains(reminder.Value, body.Text);
+                        Assert.Contains("http://127.0.0.1/s", body.Text);
+                    }
                 }
             }
         }

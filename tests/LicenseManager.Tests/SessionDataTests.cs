@@ -41,6 +41,7 @@ namespace LicenseManager.Tests
         [InlineData("/determinant:D1", CommandLineError.NameMissing)]
         [InlineData("/method:fax,pigeon", CommandLineError.AllMethodsUnknown)]
         [InlineData("/id:TOO-SHORT", CommandLineError.InvalidId)]
+        [InlineData("/lang:99999", CommandLineError.UnknownOption)]
         public void CommandLineErrorsMakeTheSessionInvalid(string args, CommandLineError error)
         {
             using (new TestEnvironment())
@@ -64,6 +65,7 @@ namespace LicenseManager.Tests
             Assert.Equal(ToolLanguage.German, line.Language);
             Assert.Equal(new[] { ActivationMethod.ByPhone }, line.Methods.ToArray());
             Assert.True(line.ExpertMode && line.HideRegistrationReminder && line.Used);
+            Assert.False(new CommandLineClass(new[] { "/lang:1031", "/expert" }).Used);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace LicenseManager.Tests
         [Theory]
         [InlineData("/seats:many", "many is not a number.")]
         [InlineData("/task:Return", "No installed licence matches the given ID.")]
+        [InlineData("/lang:abc", "The command line is not valid. /lang:abc")]
         public void StartShowsTheErrorAndEnds(string args, string message)
         {
             using (TestEnvironment environment = new TestEnvironment())

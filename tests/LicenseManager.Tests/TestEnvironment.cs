@@ -130,6 +130,13 @@ namespace LicenseManager.Tests
             environment.Pump();
         }
 
+        /// <summary>Drives a wizard that the program itself has opened.</summary>
+        public WizardDriver(TestEnvironment environment, WizardDialog dialog)
+        {
+            this.environment = environment;
+            Dialog = dialog;
+        }
+
         public SessionData Session { get; }
 
         public WizardDialog Dialog { get; }

@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
+using ActBrickDotNetWrapper;
 using JaldeMex.LicenseManager.Utility;
 using Xunit;
 
@@ -136,6 +138,54 @@ namespace LicenseManager.Tests
                 wizard.Click(ButtonTag.Next);
 
                 Assert.Equal("PanelShortCode", wizard.Panel.GetType().Name);
+                Assert.Contains(environment.Messages, m => m.Contains("E_RESPONSE_REJECTED"));
+            }
+        }
+    
+        [Fact]
+        public void ReturnByPhoneFromTheCommandLineShowsTheShortCodeOfTheInstalledLicence()
+        {
+            using (TestEnvironment environment = new TestEnvironment())
+            using (Timer user = new Timer { Interval = 200 })
+            {
+                TestEnvironment.WriteAsr("FID-9", TestEnvironment.ValidId, "Designer");
+                TSLicenseInfo license = TestEnvironment.License("FID-9", TestEnvironment.ValidId);
+                license.FulfillmentType = EnumFulfillmentType.U_ENUMFULFILLIMENTTYPE_SHORTCODE;
+                BrickStore.AddLicense(license);
+                string instructions = null;
+                string shortCode = null;
+                Exception failure = null;
+                user.Tick += (sender, e) =>
+                {
+                    WizardDialog dialog = Application.OpenForms.OfType<WizardDialog>().SingleOrDefault();
+                    if (dialog == null)
+                    {
+                        return;
+                    }
+                    user.Stop();
+                    try
+                    {
+                        WizardDriver wizard = new WizardDriver(environment, dialog);
+                        wizard.ChooseMethod("By Phone");
+                        wizard.Click(ButtonTag.Next);
+                        instructions = wizard.Control<RichTextBox>("rtb").Text;
+                        wizard.Click(ButtonTag.Next);
+                        shortCode = wizard.Control<TextBox>("textShortCode").Text;
+                        wizard.Control<TextBox>("textResponse").Text = "12345-67890";
+                        wizard.Click(ButtonTag.Next);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = exception;
+                    }
+                    dialog.Close();
+                };
+                user.Start();
+                Program.Main(new[] { "/task:Return", "/id:" + TestEnvironment.ValidId, "/method:portal,phone" });
+
+                Assert.True(failure == null, failure?.ToString());
+                Assert.Contains("Product FID-9 1.0", instructions);
+                Assert.Matches("^[0-9]{5}(-[0-9]{5}){3}$", shortCode);
                 Assert.Contains(environment.Messages, m => m.Contains("E_RESPONSE_REJECTED"));
             }
         }
