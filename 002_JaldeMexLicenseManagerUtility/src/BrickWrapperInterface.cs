@@ -104,10 +104,11 @@ namespace JaldeMex.LicenseManager.Utility
 				}
 
 				// Disposes the shared static kernel, which also affects other instances of this
-				// class.
+				// class; the next wrapper that needs it creates it again.
 				if (m_kernel != null)
 				{
 					m_kernel.Dispose();
+					m_kernel = null;
 				}
 			}
 		}
@@ -418,11 +419,12 @@ namespace JaldeMex.LicenseManager.Utility
 				// Separate Floating Licenses
 				foreach (LicenseData license in allLicenses)
 				{
+					localLicenses.Add(license);
 					if (license.FulfillmentType == FulfillmentType.Hybrid
 						|| license.FulfillmentType == FulfillmentType.Concurrent
 						|| license.FulfillmentType == FulfillmentType.ShortCode)
 					{
-						localLicenses.Add(license);
+						floatingLicenses.Add(license);
 					}
 				}
 
@@ -587,11 +589,9 @@ namespace JaldeMex.LicenseManager.Utility
 					StoredRequestResult = (int)BrickWrapper.ActCTGetStoredRequests(ref storedRequestList, ref uiArraySize);
 				}
 
-				if (WrapperResult == 0)
+				if (WrapperResult == 0 && StoredRequestResult == 0)
 				{
-					// The stored-request loop is gated on WrapperResult from the version query,
-					// not on StoredRequestResult. uiArraySize holds the count written back by the
-					// engine.
+					// uiArraySize holds the count written back by the engine.
 					for (int i = 0; i < uiArraySize; i++)
 					{
 						BrickHelper.ProcessStoreRequestResult(storedRequests, storedRequestList[i]);

@@ -41,7 +41,7 @@ namespace JaldeMex.LicenseManager.Utility
             StringBuilder hex = new StringBuilder(ba.Length * 2);
             foreach (byte b in ba)
             {
-                hex.Append(b.ToString());
+                hex.Append(b.ToString("x2"));
             }
             return hex.ToString();
         }

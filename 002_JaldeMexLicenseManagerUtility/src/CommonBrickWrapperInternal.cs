@@ -146,6 +146,7 @@ namespace JaldeMex.LicenseManager.Utility
                         registryValue = registryValueObj.ToString();
                         fReturnValue = true;
                     }
+                    foundKey.Dispose();
                 }
             }
             return fReturnValue;

@@ -170,6 +170,7 @@ namespace JaldeMex.LicenseManager.Utility
                             level = parsedLevel;
                         }
                     }
+                    key.Dispose();
                 }
 
                 return level;
@@ -182,6 +183,7 @@ namespace JaldeMex.LicenseManager.Utility
                     RegistryKey key = Registry.LocalMachine.OpenSubKey(_licenseRegKeyName, true);
 
                     key?.SetValue("LogLevel", value);
+                    key?.Dispose();
                 }
                 catch (System.Security.SecurityException)
                 {
@@ -217,6 +219,7 @@ namespace JaldeMex.LicenseManager.Utility
                     {
                         path = Environment.ExpandEnvironmentVariables(valueFromRegistry);
                     }
+                    key.Dispose();
                 }
 
                 return path;

@@ -101,7 +101,12 @@ namespace JaldeMex.LicenseManager.Utility
 
 			// Rotates the original image by the full angle each time, so quality loss does not
 			// build up from frame to frame. At 45 degrees a 100x100 image needs a 141x141 bitmap.
+			Image previous = pictureBox1.Image;
 			pictureBox1.Image = RotateImage(loadedImage, drehzahl);
+			if (previous != loadedImage)
+			{
+				previous.Dispose();
+			}
 			pictureBox1.Refresh();
 			Application.DoEvents();
 		}

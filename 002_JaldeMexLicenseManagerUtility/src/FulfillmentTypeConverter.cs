@@ -49,6 +49,10 @@ namespace JaldeMex.LicenseManager.Utility
                     {
                         ff = FulfillmentType.CorporateTrial;
                     }
+                    else if (stringValue.Equals(FulfillmentType.Server.ToString(), StringComparison.OrdinalIgnoreCase))
+                    {
+                        ff = FulfillmentType.Server;
+                    }
                     else if (stringValue.Equals(FulfillmentType.Any.ToString(), StringComparison.OrdinalIgnoreCase) ||
                              stringValue.Equals("Any", StringComparison.OrdinalIgnoreCase) ||
                              stringValue.Equals("Publisher Activation", StringComparison.OrdinalIgnoreCase))
@@ -107,6 +111,12 @@ namespace JaldeMex.LicenseManager.Utility
                         break;
                     case FulfillmentType.Trial:
                         stringValue = "Trial";
+                        break;
+                    case FulfillmentType.CorporateTrial:
+                        stringValue = "CorporateTrial";
+                        break;
+                    case FulfillmentType.Server:
+                        stringValue = "Server";
                         break;
                     case FulfillmentType.Any:
                         stringValue = "Any";

@@ -188,7 +188,7 @@ namespace JaldeMex.LicenseManager.Utility
         }
 
         /// <summary>
-        /// Uses del whenever a loader ran on this instance and falls back to pdel otherwise.
+        /// Uses del when the last call began a loader and pdel when it began processing.
         /// EndInvoke rethrows any exception raised by the work method.
         /// </summary>
         public LoadingEntertainer EndLoad(IAsyncResult asyncResult)
@@ -206,6 +206,7 @@ namespace JaldeMex.LicenseManager.Utility
         public IAsyncResult BeginProcessing(LoadingEntertainer entertainer, SessionData data, ActTransactionStatusHandler callback, AsyncCallback asyncCallback)
         {
             pdel = ProcessLicense;
+            del = null;
             IAsyncResult result = pdel.BeginInvoke(entertainer, data, callback, asyncCallback, null);
             return result;
         }

@@ -10,12 +10,16 @@ namespace JaldeMex.LicenseManager.Utility
     class GimickWorker
     {
         GimickServer serverObject = new GimickServer();
+        LoadingEntertainer entertainer;
+        SessionData data;
 
         /// <summary>
         /// Progress types not matched below reload all licences.
         /// </summary>
         public void StartWork(LoadingEntertainer entertainer, SessionData data, ActTransactionStatusHandler callback1, ProgressType pType)
         {
+            this.entertainer = entertainer;
+            this.data = data;
             AsyncCallback callbackMethod = new AsyncCallback(FinishedWork);
             IAsyncResult helper;
             if (pType == ProgressType.Connecting)
@@ -56,12 +60,20 @@ namespace JaldeMex.LicenseManager.Utility
         }
 
         /// <summary>
-        /// Runs on the thread-pool thread that did the work. If the work threw, EndLoad rethrows it
-        /// and Finished is never reached, so the window stays open.
+        /// Runs on the thread-pool thread that did the work. If the work threw, EndLoad rethrows it;
+        /// the session then gets Invalid and the window is closed all the same.
         /// </summary>
         public void FinishedWork(IAsyncResult asyncResult)
         {
-            LoadingEntertainer entertainer = serverObject.EndLoad(asyncResult);
+            LoadingEntertainer entertainer = this.entertainer;
+            try
+            {
+                entertainer = serverObject.EndLoad(asyncResult);
+            }
+            catch (Exception)
+            {
+                data.SessionStatus = ErrorState.Invalid;
+            }
             entertainer.Finished();
         }
 

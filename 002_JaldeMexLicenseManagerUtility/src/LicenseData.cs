@@ -1012,7 +1012,7 @@ namespace JaldeMex.LicenseManager.Utility {
     public class LicenseStateConverter : System.ComponentModel.TypeConverter {
 
 		public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Type sourceType) {
-            return (sourceType == typeof(LicenseState)) || base.CanConvertFrom(context, sourceType);
+            return (sourceType == typeof(LicenseState)) || (sourceType == typeof(string)) || base.CanConvertFrom(context, sourceType);
         }
 
 		public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
@@ -1063,7 +1063,7 @@ namespace JaldeMex.LicenseManager.Utility {
     public class LicenseTypeConverter : System.ComponentModel.TypeConverter {
 
 		public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Type sourceType) {
-            return (sourceType == typeof(LicenseType)) || base.CanConvertFrom(context, sourceType);
+            return (sourceType == typeof(LicenseType)) || (sourceType == typeof(string)) || base.CanConvertFrom(context, sourceType);
         }
 
 		public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {

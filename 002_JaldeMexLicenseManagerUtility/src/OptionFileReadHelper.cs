@@ -51,7 +51,7 @@ namespace JaldeMex.LicenseManager.Utility
         {
             uint milliSeconds = 1;
 
-            for (int i = startingPort; i < endPort; i++)
+            for (int i = startingPort; i <= endPort; i++)
             {
                 using (TcpClient client = new TcpClient())
                 {

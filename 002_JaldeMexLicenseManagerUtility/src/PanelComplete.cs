@@ -157,7 +157,7 @@ namespace JaldeMex.LicenseManager.Utility {
 
             // Init is still true here, so the prefill raised no enable event and this is the only
             // enable decision made on entry.
-            if (textInput.Text.Trim().Length < 3) {
+            if (textInput.Text.Trim().Length <= 3) {
                 RaiseEnableEvent(false);
             }
 
@@ -203,7 +203,7 @@ namespace JaldeMex.LicenseManager.Utility {
                         }
                         try {
                             Directory.CreateDirectory(dir);
-                        } catch (UnauthorizedAccessException) {
+                        } catch (Exception e) when (e is UnauthorizedAccessException || e is ArgumentException || e is IOException || e is NotSupportedException) {
                             DialogResult answer2 = UtilityMessage.Show(this, Properties.ErrorMessage.CreateDirectoryFailed, MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1);
                             return ErrorState.InsufficientAccess;
                         }

@@ -30,8 +30,8 @@ namespace JaldeMex.LicenseManager.Utility
         private Thread panelThread;
         internal TransactionDelegate Transaction;
         /// <summary>
-        /// Only StopProcess sets this and nothing in the class clears it, so once it is set every
-        /// later TransactionStatus call returns 0.
+        /// StopProcess sets this and StartProcess clears it; while it is set every TransactionStatus
+        /// call returns 0.
         /// </summary>
         private bool userCancel; // user wants to cancel
         private const int WM_VSCROLL = 0x115; // Windows message id
@@ -85,6 +85,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// </summary>
         public void StartProcess()
         {
+            userCancel = false;
             panelThread = new Thread(ThreadFunction);
             panelThread.Start();
         }

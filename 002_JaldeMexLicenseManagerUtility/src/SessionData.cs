@@ -263,7 +263,7 @@ namespace JaldeMex.LicenseManager.Utility
         {
             if (LicenseDataProduct != null)
             {
-                brick.GetStoredRequest(LicenseDataProduct);
+                Brick.GetStoredRequest(LicenseDataProduct);
             }
         }
 
@@ -357,10 +357,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// <returns>true when server is reachable, else false</returns>
         public bool CheckServerConnection(string serverAddress)
         {
-            // This uses the brick field directly rather than the lazy Brick property, so it
-            // depends on some earlier member having already touched Brick; otherwise the field is
-            // still null.
-            return this.brick.CheckServerStatus(serverAddress);
+            return this.Brick.CheckServerStatus(serverAddress);
         }
 
         /// <summary>
@@ -400,10 +397,10 @@ namespace JaldeMex.LicenseManager.Utility
             {
                 // Both CR and LF act as separators and blank entries are dropped, so empty lines
                 // in the file never reach the list. A failed read leaves the earlier list in place
-                // and still returns Success.
+                // and returns ServiceNotAvailable.
                 session.OptionFileContentFormattedAsList = reader.OptionFileContent.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
             }
-            return ErrorState.Success;
+            return reader.IsOptionFileReadSuccessful ? ErrorState.Success : ErrorState.ServiceNotAvailable;
         }
 
         /// <summary>

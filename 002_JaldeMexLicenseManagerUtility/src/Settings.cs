@@ -162,7 +162,7 @@ namespace JaldeMex.LicenseManager.Utility
 						documentElement = confXml.DocumentElement;
 						if (documentElement != null)
 						{
-							string port = string.Empty;
+							string port = "8090";
 							XmlNode xmlNode = (XmlNode)UtilityXml.GetChild(documentElement, "webServer");
 
 							if (xmlNode != null && xmlNode.Attributes != null)
@@ -183,8 +183,8 @@ namespace JaldeMex.LicenseManager.Utility
 								}
 							}
 
-							// The document loaded, so the URL is rebuilt even if no port was
-							// found, replacing the 8090 default built above.
+							// The document loaded, so the URL is rebuilt; port 8090 stays when no
+							// port was found.
 							value = string.Format(CultureInfo.InvariantCulture, "http://{0}:{1}/dashboard?licenseTab=floating&vendor=mvsn&admin=systeminfo&selected=", "localhost", port);
 						}
 					}
@@ -270,7 +270,7 @@ namespace JaldeMex.LicenseManager.Utility
 						{
 							foreach (XmlNode childnode in xmlNode.ChildNodes)
 							{
-								XmlAttribute attribute = childnode.Attributes["name"];
+								XmlAttribute attribute = childnode.Attributes?["name"];
 								if (attribute != null && attribute.Value != null)
 								{
 									// The daemon name match ignores case; every other named child
@@ -516,6 +516,7 @@ namespace JaldeMex.LicenseManager.Utility
 				{
 					key.SetValue(setting, value, RegistryValueKind.String);
 				}
+				key?.Dispose();
 			}
 		}
 
@@ -1046,6 +1047,7 @@ namespace JaldeMex.LicenseManager.Utility
 				{
 					key.SetValue(setting, value, RegistryValueKind.String);
 				}
+				key?.Dispose();
 			}
 
 			/// <summary>

@@ -345,14 +345,16 @@ namespace JaldeMex.LicenseManager.Utility
                 // Check if that file is free to read
                 using (FileStream filestream = File.OpenWrite(testingPath))
                 {
-                    // Unlocks bytes 0-100 of the options file; the write below goes to fileName,
-                    // not to that file.
+                    // Locks and unlocks bytes 0-100 of the options file; the write below goes to
+                    // fileName, not to that file.
+                    filestream.Lock(0, 100);
                     filestream.Unlock(0, 100); // unlocking to force Flex to check new modification
 
                     using (StreamWriter sw = new StreamWriter(fileName))
                     {
                         sw.Write("Test");
                     }
+                    writeTime = File.GetLastWriteTime(fileName);
                 }
             }
             catch (DirectoryNotFoundException donfe)
@@ -372,7 +374,7 @@ namespace JaldeMex.LicenseManager.Utility
                 string logger = oome.GetType().Name;
             }
 
-            // Always returns MinValue; writeTime is never set.
+            // MinValue when the test file was not written.
             return writeTime;
         }
 

@@ -112,7 +112,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// Takes address, subject, body and attachment in that order. string.Format inserts them
         /// unchanged, so any URI escaping must be done before the call.
         /// </summary>
-        public const string MailCommand = "mailto:{0} ?subject={1}?body={2}?attachment={3}";
+        public const string MailCommand = "mailto:{0}?subject={1}&body={2}&attachment={3}";
 
         public const string AdminPage = "http://{0}:{1}/dashboard?licenseTab=floating&vendor=mvsn&admin=systeminfo&selected=";
 

@@ -68,7 +68,10 @@ namespace JaldeMex.LicenseManager.Utility
 
             if (this.printDialog1.ShowDialog() == DialogResult.OK)
             {
-                // Attach the print event handler
+                // Attach the print event handler, once however often StartPrint runs
+                this.printDocument.PrintPage -= new PrintPageEventHandler(this.OnPrintPage);
+                this.printDocument.BeginPrint -= new PrintEventHandler(this.OnBeginPrint);
+                this.printDocument.EndPrint -= new PrintEventHandler(this.OnEndPrint);
                 this.printDocument.PrintPage += new PrintPageEventHandler(this.OnPrintPage);
                 this.printDocument.BeginPrint += new PrintEventHandler(this.OnBeginPrint);
                 this.printDocument.EndPrint += new PrintEventHandler(this.OnEndPrint);

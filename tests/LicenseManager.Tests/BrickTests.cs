@@ -38,6 +38,7 @@ namespace LicenseManager.Tests
                 Assert.Equal(3, licenses["F-UNTR"].UntrustedReason);
                 Assert.Equal(LicenseState.Disabled, licenses["F-DIS"].Status);
                 Assert.Same(licenses["F-CONC"], session.FindLicenseById(TestEnvironment.ValidId));
+                Assert.Contains(licenses["F-CONC"], session.FloatingLicenses);
             }
         }
 
@@ -69,6 +70,17 @@ namespace LicenseManager.Tests
                 Assert.True(returned.IsMemberOfStoredRequest);
                 Assert.Equal(UtilityTask.Return, returned.StoredTask);
                 Assert.Equal("RETURN: F-1", returned.StoredReference);
+            }
+
+            // A new session stores a return request for its product.
+            using (new TestEnvironment())
+            using (SessionData session = new SessionData())
+            {
+                BrickStore.AddLicense(TestEnvironment.License("F-2", TestEnvironment.ValidId));
+                session.LicenseDataProduct = new LicenseData { FulfillmentId = "F-2", UseSeats = 1 };
+                session.GetStoredRequest();
+                session.ReloadLicenses();
+                Assert.Equal("RETURN: F-2", session.LocalLicenses.Single().StoredReference);
             }
         }
 
@@ -139,6 +151,22 @@ namespace LicenseManager.Tests
                     "The licence server refused the request. (7300) | Authorization of EEEE-FFFF-GGGG-HHHH failed. The licence server refused the request. EEEE-FFFF-GGGG-HHHH",
                 }, reported);
                 Assert.Equal("Request denied by the licence server (42).", session.GetDenyReason(42));
+
+                // A step that throws in the background still closes the wait window, as a failure.
+                session.ClearSessionState();
+                using (LoadingEntertainer load = new LoadingEntertainer(session, (action, names, resourceId) => throw new InvalidOperationException("window gone"), ProgressType.Processing))
+                {
+                    load.ShowSimple();
+                }
+                Assert.Equal(ErrorState.Invalid, session.SessionStatus);
+
+                // The server ends the processing call it began after an earlier loader.
+                GimickServer server = new GimickServer();
+                using (LoadingEntertainer load = new LoadingEntertainer())
+                {
+                    server.EndLoad(server.BeginLoad(load, null, null));
+                    Assert.Same(load, server.EndLoad(server.BeginProcessing(load, null, null, null)));
+                }
             }
         }
 

@@ -26,8 +26,8 @@ namespace LicenseManager.Tests
                 }
                 Assert.Equal(new[] { "INCLUDE f1 USER alice", "MAX 2 f2 USER bob" }, session.OptionFileContentFormattedAsList);
 
-                // Nothing listens now: the earlier lines stay.
-                session.ReadOptionFileFromServer("127.0.0.1", session);
+                // Nothing listens now: the read fails and the earlier lines stay.
+                Assert.Equal(ErrorState.ServiceNotAvailable, session.ReadOptionFileFromServer("127.0.0.1", session));
                 Assert.Equal(2, session.OptionFileContentFormattedAsList.Count);
 
                 // A refused port is passed over: the service is found on the next one.
@@ -37,6 +37,12 @@ namespace LicenseManager.Tests
                     Assert.Equal(ErrorState.Success, session.ReadOptionFileFromServer("127.0.0.1", session));
                 }
                 Assert.Equal(new[] { "EXCLUDE f3 USER carol" }, session.OptionFileContentFormattedAsList);
+
+                // The last port of the range counts too.
+                using (new OptionFileHost(27016))
+                {
+                    Assert.Equal(ErrorState.Success, session.ReadOptionFileFromServer("127.0.0.1", session));
+                }
             }
         }
 
@@ -119,6 +125,22 @@ namespace LicenseManager.Tests
             Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\JaldeMex\\Common\\License").Dispose();
             Settings.General.SaveServerSettings(servers);
             Assert.Equal(new[] { "alpha:27000", "beta:27001" }, Settings.General.GetServerSettings().Select(s => s.DisplayName));
+
+            // The vendor daemons of the licence server's configuration; a comment among them is passed over.
+            string config = Path.GetTempFileName();
+            using (Microsoft.Win32.RegistryKey flexNet = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\FNPlm\\License Server\\lmadminZallanex"))
+            {
+                flexNet.SetValue("config", config);
+            }
+            File.WriteAllText(config, "<server><vendorDaemons><!-- ours --><vendorDaemon name=\"schneide\" /></vendorDaemons></server>");
+            try
+            {
+                Assert.Equal(ErrorState.Success, Settings.General.ConfiguredDaemons());
+            }
+            finally
+            {
+                File.Delete(config);
+            }
         }
 
         [Fact]
@@ -137,6 +159,7 @@ namespace LicenseManager.Tests
             {
                 session.CheckInternetConnection();
                 Assert.False(session.IsConnected);
+                Assert.False(session.CheckServerConnection("127.0.0.1"));
                 Assert.Equal(ErrorState.BrickFailed, session.RefreshOfflineLicenses("127.0.0.1", "27000"));
                 Assert.Empty(session.OfflineAvailableLicenses);
                 Assert.False(session.CheckServerConnection("127.0.0.1"));

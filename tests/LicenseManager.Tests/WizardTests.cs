@@ -47,8 +47,9 @@ namespace LicenseManager.Tests
 
         [Theory]
         [InlineData("")]
-        [InlineData("/tmp/Anfrageü.xml")]
-        public void AnEmptyOrNonAsciiRequestPathKeepsTheWizardOnItsPage(string path)
+        [InlineData("/tmp/Anfrageü.xml", "InvalidRequestFilePath")]
+        [InlineData("Request.xml", "DirectoryNotExists", "CreateDirectoryFailed")]
+        public void AnEmptyNonAsciiOrFolderlessRequestPathKeepsTheWizardOnItsPage(string path, params string[] messages)
         {
             using (TestEnvironment environment = new TestEnvironment())
             {
@@ -59,7 +60,7 @@ namespace LicenseManager.Tests
 
                 Assert.Equal("PanelComplete", wizard.Panel.GetType().Name);
                 Assert.False(File.Exists(path));
-                Assert.Equal(path.Length > 0 ? new[] { SessionData.GetErrorText(ErrorState.InvalidRequestFilePath) } : new string[0], environment.Messages);
+                Assert.Equal(messages.Select(JaldeMex.LicenseManager.Utility.Properties.ErrorMessage.ResourceManager.GetString), environment.Messages);
             }
         }
 
