@@ -65,10 +65,9 @@ namespace JaldeMex.LicenseManager.Utility
         /// </summary>
         public void FinishedWork(IAsyncResult asyncResult)
         {
-            LoadingEntertainer entertainer = this.entertainer;
             try
             {
-                entertainer = serverObject.EndLoad(asyncResult);
+                serverObject.EndLoad(asyncResult);
             }
             catch (Exception)
             {
