@@ -1872,11 +1872,10 @@ namespace JaldeMex.LicenseManager.Utility
 					statusText = this.GetStatusText(resourceId, false);
 					if (string.IsNullOrEmpty(statusText))
 					{
-						// When the status text is empty, only statusText is set and the returned
-						// text stays empty.
+						// An empty status text is replaced by the unknown status and the id.
 						statusText = string.Format(CultureInfo.InvariantCulture, "{0} ({1})", Resources.UnknownBrickStatus, resourceId);
 					}
-					else if (statusText.Contains("%s"))
+					if (statusText.Contains("%s"))
 					{
 						var statusString = statusText.Replace("%s", names);
 						transactionStatusText = string.Format(CultureInfo.InvariantCulture, "{0} {1}", actionText, statusString);

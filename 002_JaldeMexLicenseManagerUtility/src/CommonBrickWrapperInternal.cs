@@ -182,7 +182,7 @@ namespace JaldeMex.LicenseManager.Utility
             {
                 try
                 {
-                    fLogEntryExists = EventLog.SourceExists("Application") ;
+                    fLogEntryExists = EventLog.SourceExists("FLM_UI") ;
                     if (fLogEntryExists)
                     {
                         using (EventLog eventLog = new EventLog())

@@ -418,10 +418,12 @@ namespace JaldeMex.LicenseManager.Utility
             {
                 LogLevel = newLevel;
             }
-            else
+
+            // A declined change, or one the registry did not take, shows the stored level again.
+            if (LogLevel != newLevel)
             {
                 _discardLogLevelChanged = true;
-                cbxLogLevel.SelectedIndex = oldLevel - 1;
+                cbxLogLevel.SelectedIndex = oldLevel > 0 && oldLevel <= cbxLogLevel.Items.Count ? oldLevel - 1 : -1;
                 _discardLogLevelChanged = false;
             }
         }

@@ -474,6 +474,7 @@ namespace JaldeMex.LicenseManager.Utility
 				if (key != null)
 				{
 					value = (string)key.GetValue(setting);
+					key.Dispose();
 				}
 
 				return value;
@@ -495,6 +496,7 @@ namespace JaldeMex.LicenseManager.Utility
 				if (key != null)
 				{
 					value = key.GetValue(setting) as string;
+					key.Dispose();
 				}
 
 				return value;
@@ -807,6 +809,7 @@ namespace JaldeMex.LicenseManager.Utility
 
 							SetRegistryLanguage(path, "LCID", value);
 						}
+						key.Dispose();
 					}
 				}
 			}
@@ -1148,6 +1151,7 @@ namespace JaldeMex.LicenseManager.Utility
 					}
 					key.SetValue(setting, lang, RegistryValueKind.DWord);
 				}
+				key?.Dispose();
 			}
 		}
 	}

@@ -229,9 +229,9 @@ namespace JaldeMex.LicenseManager.Utility
 
             foreach (char c in plainValue)
             {
-                // Characters above 127 become "+" and five lower-case hex digits, e.g. 'é' (233)
-                // becomes "+000e9".
-                if (c > 127)
+                // Characters above 127, and "+" itself, become "+" and five lower-case hex digits,
+                // e.g. 'é' (233) becomes "+000e9".
+                if (c > 127 || c == '+')
                 {
                     string hexValue = "+" + ((int)c).ToString("x5", CultureInfo.InvariantCulture);
                     builder.Append(hexValue);
