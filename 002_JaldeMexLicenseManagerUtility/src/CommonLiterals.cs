@@ -1,10 +1,5 @@
 namespace JaldeMex.LicenseManager.Utility
 {
-	using System.Security.Permissions;
-	using JaldeMex.LicenseManager.Utility.Properties;
-	using System.Resources;
-	using System.Xml.Schema;
-
 	/// <summary>
 	/// used for marshalling https://msdn.microsoft.com/en-us/library/ms973872.aspx
 	/// </summary>
