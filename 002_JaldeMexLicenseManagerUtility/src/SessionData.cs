@@ -584,9 +584,8 @@ namespace JaldeMex.LicenseManager.Utility
                     this.IsConnected = UtilityCheckConnection.CheckForInternetConnection(isFirstRequest);
                 }
             }
-            catch (System.ServiceModel.Security.SecurityNegotiationException exception)
+            catch (System.ServiceModel.Security.SecurityNegotiationException)
             {
-                exception.GetType();
                 // A failed security negotiation only marks the connection as not secure;
                 // IsConnected keeps its earlier value and the method still returns Success.
                 this.IsSecureConnection = false;

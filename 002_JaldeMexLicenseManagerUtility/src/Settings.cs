@@ -132,18 +132,14 @@ namespace JaldeMex.LicenseManager.Utility
 										}
 									}
 								}
-								catch (IOException ex)
+								catch (IOException)
 								{
-									// never forget to comment some warnings
-									ex.GetType();
 									Thread.Sleep(sleepTime);
 									sleepTime = sleepTime * 2;
 									retry = true;
 								}
-								catch (UnauthorizedAccessException ex)
+								catch (UnauthorizedAccessException)
 								{
-									// never forget to comment some warnings
-									ex.GetType();
 									Thread.Sleep(sleepTime);
 									sleepTime = sleepTime * 2;
 									retry = true;
@@ -235,18 +231,14 @@ namespace JaldeMex.LicenseManager.Utility
 									}
 								}
 							}
-							catch (IOException ex)
+							catch (IOException)
 							{
-								// never forget to comment some warnings
-								ex.GetType();
 								Thread.Sleep(sleepTime);
 								sleepTime = sleepTime * 2;
 								retry = true;
 							}
-							catch (UnauthorizedAccessException ex)
+							catch (UnauthorizedAccessException)
 							{
-								// never forget to comment some warnings
-								ex.GetType();
 								Thread.Sleep(sleepTime);
 								sleepTime = sleepTime * 2;
 								retry = true;

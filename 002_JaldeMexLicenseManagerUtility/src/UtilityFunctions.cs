@@ -308,21 +308,17 @@ namespace JaldeMex.LicenseManager.Utility
                     }
                 }
             }
-            catch (DirectoryNotFoundException donfe)
+            catch (DirectoryNotFoundException)
             {
-                string logger = donfe.GetType().Name;
             }
-            catch (IOException ioe)
+            catch (IOException)
             {
-                string logger = ioe.GetType().Name;
             }
-            catch (UnauthorizedAccessException uae)
+            catch (UnauthorizedAccessException)
             {
-                string logger = uae.GetType().Name;
             }
-            catch (OutOfMemoryException oome)
+            catch (OutOfMemoryException)
             {
-                string logger = oome.GetType().Name;
             }
 
             return lastReread;
@@ -357,21 +353,17 @@ namespace JaldeMex.LicenseManager.Utility
                     writeTime = File.GetLastWriteTime(fileName);
                 }
             }
-            catch (DirectoryNotFoundException donfe)
+            catch (DirectoryNotFoundException)
             {
-                string logger = donfe.GetType().Name;
             }
-            catch (IOException ioe)
+            catch (IOException)
             {
-                string logger = ioe.GetType().Name;
             }
-            catch (UnauthorizedAccessException uae)
+            catch (UnauthorizedAccessException)
             {
-                string logger = uae.GetType().Name;
             }
-            catch (OutOfMemoryException oome)
+            catch (OutOfMemoryException)
             {
-                string logger = oome.GetType().Name;
             }
 
             // MinValue when the test file was not written.
@@ -441,9 +433,8 @@ namespace JaldeMex.LicenseManager.Utility
                     {
                         File.Move(string.Format(CultureInfo.InvariantCulture, filePath, string.Empty), destPath);
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
-                        string logger = exception.GetType().Name;
                     }
                 }
             }
@@ -475,9 +466,8 @@ namespace JaldeMex.LicenseManager.Utility
                 }
                 while (!bFlag);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                string logger = exception.GetType().Name;
             }
 
             return uniqueCount;

@@ -98,28 +98,24 @@ namespace JaldeMex.LicenseManager.Utility
             }
             catch (EndpointNotFoundException enfe)
             {
-                string logger = enfe.GetType().Name;
                 responseLineItems = null;
                 CommonBrickWrapperInternal.writeWindowsEventLogEntry("Used URI: " + jonasServices + "/lineiteminformationservice/LineItemInformationService" +
                     Environment.NewLine + enfe.Message, System.Diagnostics.EventLogEntryType.Error);
             }
             catch (TimeoutException te)
             {
-                string logger = te.GetType().Name;
                 responseLineItems = null;
                 CommonBrickWrapperInternal.writeWindowsEventLogEntry("Used URI: " + jonasServices + "/lineiteminformationservice/LineItemInformationService" +
                     Environment.NewLine + te.Message, System.Diagnostics.EventLogEntryType.Error);
             }
             catch (CommunicationException cex)
             {
-                string logger = cex.GetType().Name;
                 responseLineItems = null;
                 CommonBrickWrapperInternal.writeWindowsEventLogEntry("Used URI: " + jonasServices + "/lineiteminformationservice/LineItemInformationService" +
                     Environment.NewLine + cex.Message, System.Diagnostics.EventLogEntryType.Error);
             }
             catch (Exception ex)
             {
-                string logger = ex.GetType().Name;
                 responseLineItems = null;
                 CommonBrickWrapperInternal.writeWindowsEventLogEntry("Used URI: " + jonasServices + "/lineiteminformationservice/LineItemInformationService" +
                     Environment.NewLine + ex.Message, System.Diagnostics.EventLogEntryType.Error);

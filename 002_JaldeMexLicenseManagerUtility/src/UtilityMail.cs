@@ -40,14 +40,12 @@ namespace JaldeMex.LicenseManager.Utility
                     process.Start();
                 }
             }
-            catch (System.ComponentModel.Win32Exception ex)
+            catch (System.ComponentModel.Win32Exception)
             {
-                ex.GetType();
                 status = ErrorState.WebLinkInvalid;
             }
-            catch (InvalidOperationException ex)
+            catch (InvalidOperationException)
             {
-                ex.GetType();
                 status = ErrorState.WebLinkInvalid;
             }
             catch (Exception ex)
@@ -67,8 +65,8 @@ namespace JaldeMex.LicenseManager.Utility
             {
                 address = IPAddress.Parse(inputAddress);
             }
-            catch (FormatException ex)
-            {ex.GetType();
+            catch (FormatException)
+            {
                 isValid = false;
             }
 
