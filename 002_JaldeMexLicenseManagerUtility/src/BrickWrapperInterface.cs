@@ -173,8 +173,6 @@ namespace JaldeMex.LicenseManager.Utility
 		{
 			get
 			{
-				Type type = GetType();
-						
 				// Creating Internal Instance of ActBrick
 				if (m_kernel == null)
 				{
@@ -413,7 +411,7 @@ namespace JaldeMex.LicenseManager.Utility
 			}
 			floatingLicenses.Clear();
 
-			LicenseCollection allLicenses = (LicenseCollection)GetAllLicenses();
+			LicenseCollection allLicenses = GetAllLicenses();
 			if (WrapperResult == 0)
 			{
 				// Separate Floating Licenses
@@ -441,12 +439,12 @@ namespace JaldeMex.LicenseManager.Utility
 		{
 			ErrorState errorState = ErrorState.Success;
 
-			LicenseCollection licenseCollection = (LicenseCollection)this.GetAllHybridLicensesFromServer(strServerName, strServerPort);
+			LicenseCollection licenseCollection = this.GetAllHybridLicensesFromServer(strServerName, strServerPort);
 		    // ServerHybridLicenses is replaced only on success. On failure the previous contents
 		    // remain.
 		    if (WrapperResult == 0)
 			{
-				(ServerHybridLicenses).ClearAndInitialize(licenseCollection);
+				ServerHybridLicenses.ClearAndInitialize(licenseCollection);
 			}
 			else
 			{
@@ -1851,15 +1849,15 @@ namespace JaldeMex.LicenseManager.Utility
 			string transactionStatusText = "";
 			string statusText = "";
 			string actionText = this.GetActionText(action, names);
-			// Availability queries read their status from the offset resource range. Action values
-			// 6 to 8 show only the action text. Other actions add the status, and a "%s" in the
-			// status is replaced by names.
+			// Availability queries read their status from the offset resource range. Sending,
+			// receiving and processing show only the action text. Other actions add the status,
+			// and a "%s" in the status is replaced by names.
 			if (action == EnumActionType.U_ENUMACTIONTYPE_QUERY_AVAILABILITY)
 			{
 				statusText = this.GetStatusText(resourceId, true);
 				transactionStatusText = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", actionText, names, statusText);
 			}
-			else if ((int)action >= 6 && (int)action <= 8)
+			else if (action >= EnumActionType.E_ACTION_SENDING && action <= EnumActionType.E_ACTION_PROCESSING)
 			{
 				transactionStatusText = actionText;
 			}

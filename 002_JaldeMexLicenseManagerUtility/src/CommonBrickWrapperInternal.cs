@@ -99,10 +99,7 @@ namespace JaldeMex.LicenseManager.Utility
                                                          out string registryValue, 
                                                          RegSam regsam = RegSam.Wow6432Key)
         {
-            string tv = "";
-            bool isFound = sGetStringValueFromRegistry(registryPath, registryField, out tv, Registry.LocalMachine, regsam);
-            registryValue = tv;
-            return isFound;
+            return sGetStringValueFromRegistry(registryPath, registryField, out registryValue, Registry.LocalMachine, regsam);
         }
 
         /// <summary>

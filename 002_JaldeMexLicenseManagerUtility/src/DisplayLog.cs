@@ -247,10 +247,9 @@ namespace JaldeMex.LicenseManager.Utility
 
             try
             {
-                string tempFile1 = Path.GetTempFileName();
-                File.Copy(LogPath, tempFile1, true);
+                string tempFile = Path.GetTempFileName();
+                File.Copy(LogPath, tempFile, true);
 
-                string tempFile = tempFile1;
                 using (FileStream fileStream = File.OpenRead(tempFile))
                 {
                     try
@@ -326,9 +325,9 @@ namespace JaldeMex.LicenseManager.Utility
                     }
                 }
 
-                if (File.Exists(tempFile1))
+                if (File.Exists(tempFile))
                 {
-                    File.Delete(tempFile1);
+                    File.Delete(tempFile);
                 }
             }
 

@@ -31,8 +31,7 @@ namespace JaldeMex.LicenseManager.Utility
         {
             if (data != null)
             {
-                var reloadStatus = data.ReloadLicenses();
-                data.SessionStatus = reloadStatus;
+                data.SessionStatus = data.ReloadLicenses();
             }
             else
             {

@@ -21,42 +21,39 @@ namespace JaldeMex.LicenseManager.Utility
             this.entertainer = entertainer;
             this.data = data;
             AsyncCallback callbackMethod = new AsyncCallback(FinishedWork);
-            IAsyncResult helper;
             if (pType == ProgressType.Connecting)
             {
                 // Connecting and ConnectingOnLoad differ only in the isAppLoading flag passed on.
-                helper = serverObject.BeginCheckConnection(entertainer, data, false, callbackMethod);
+                serverObject.BeginCheckConnection(entertainer, data, false, callbackMethod);
             }
             else if (pType == ProgressType.ConnectingOnLoad)
             {
-                helper = serverObject.BeginCheckConnection(entertainer, data, true, callbackMethod);
+                serverObject.BeginCheckConnection(entertainer, data, true, callbackMethod);
             }
             else if (pType == ProgressType.Delaying)
             {
-                helper = serverObject.BeginDelayVendorDaemonReread(entertainer, data, callbackMethod);
+                serverObject.BeginDelayVendorDaemonReread(entertainer, data, callbackMethod);
             }
             else if (pType == ProgressType.Processing)
             {
-                helper = serverObject.BeginProcessing(entertainer, data, callback1, callbackMethod);
+                serverObject.BeginProcessing(entertainer, data, callback1, callbackMethod);
             }
             else if (pType == ProgressType.RestartingService)
             {
-                helper = serverObject.BeginRestartingService(entertainer, data, callbackMethod);
+                serverObject.BeginRestartingService(entertainer, data, callbackMethod);
             }
             else if (pType == ProgressType.ServerLicenses)
             {
-                helper = serverObject.BeginLoadHybridLicenses(entertainer, data, callbackMethod);
+                serverObject.BeginLoadHybridLicenses(entertainer, data, callbackMethod);
             }
             else if(pType == ProgressType.ReadingOptionFile)
             {
-                helper = serverObject.BeginReadoptionFile(entertainer, data, callbackMethod);
+                serverObject.BeginReadoptionFile(entertainer, data, callbackMethod);
             }
             else
             {
-                helper = serverObject.BeginLoad(entertainer, data, callbackMethod);
+                serverObject.BeginLoad(entertainer, data, callbackMethod);
             }
-            
-            bool finished2 = helper.CompletedSynchronously;
         }
 
         /// <summary>

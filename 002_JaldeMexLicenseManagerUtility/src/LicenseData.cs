@@ -89,12 +89,12 @@ namespace JaldeMex.LicenseManager.Utility {
                 // Every lookup below is optional. A missing node leaves the matching property at
                 // its default rather than failing.
                 if (baseNode.ChildNodes != null) {
-                    XmlNode id = UtilityXml.GetChild(baseNode, "FulfillmentId") as XmlNode;
+                    XmlNode id = UtilityXml.GetChild(baseNode, "FulfillmentId");
                     if (id != null) {
                         FulfillmentId = id.InnerText;
                     }
 
-                    XmlNode fulfillmentNodeDictionary = UtilityXml.GetChild(baseNode, "FulfillmentDictionary") as XmlNode;
+                    XmlNode fulfillmentNodeDictionary = UtilityXml.GetChild(baseNode, "FulfillmentDictionary");
                     if (fulfillmentNodeDictionary != null) {
                         XmlNode entries = fulfillmentNodeDictionary.FirstChild;
                         // The returned text is the last "features" value seen. It is only threaded
@@ -107,7 +107,7 @@ namespace JaldeMex.LicenseManager.Utility {
                     // it. Any other Expiry text resets the date to MinValue, so the duration read
                     // here can replace the ExpirationType set from that text.
                     if (ExpirationDate == null || ExpirationDate.Length == 0) {
-                        XmlNode dataNodeDictionary = UtilityXml.GetChild(baseNode, "DataDictionary") as XmlNode;
+                        XmlNode dataNodeDictionary = UtilityXml.GetChild(baseNode, "DataDictionary");
                         if (dataNodeDictionary != null) {
                             XmlNode entries = dataNodeDictionary.FirstChild;
                             if (entries != null) {

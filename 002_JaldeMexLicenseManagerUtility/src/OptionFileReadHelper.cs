@@ -61,7 +61,6 @@ namespace JaldeMex.LicenseManager.Utility
                         client.SendTimeout = (int)(milliSeconds * 1000);
 
                         var result = client.BeginConnect(ipAddress, i, null, null);
-                        var waitHandle = result.AsyncWaitHandle;
                         try
                         {
                             if (result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(milliSeconds), false))

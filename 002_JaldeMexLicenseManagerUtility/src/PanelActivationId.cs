@@ -49,8 +49,7 @@ namespace JaldeMex.LicenseManager.Utility
                         input = string.Format(CultureInfo.InvariantCulture, "{0} {1}", input, id);
                     }
                 }
-                string[] sum = input.Split(new string[] { "\r\n", " " }, StringSplitOptions.RemoveEmptyEntries);
-                return sum;
+                return input.Split(new string[] { "\r\n", " " }, StringSplitOptions.RemoveEmptyEntries);
 
             }
         }
@@ -58,8 +57,7 @@ namespace JaldeMex.LicenseManager.Utility
         {
             if (init == false)
             {
-                bool flag = CanEnableNext(sender);
-                RaiseEnableEvent(flag);
+                RaiseEnableEvent(CanEnableNext(sender));
             }
         }
 

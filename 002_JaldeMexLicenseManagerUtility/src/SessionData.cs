@@ -1381,11 +1381,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// <returns></returns>
         public string GetBrickResource(int number)
         {
-            UInt32 uiNumber;
-            string text;
-            uiNumber = (UInt32)number;
-            text = Brick.GetResourceText((int)uiNumber);
-            return text;
+            return Brick.GetResourceText(number);
         }
 
         /// <summary>

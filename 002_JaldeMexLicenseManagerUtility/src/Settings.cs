@@ -159,7 +159,7 @@ namespace JaldeMex.LicenseManager.Utility
 						if (documentElement != null)
 						{
 							string port = "8090";
-							XmlNode xmlNode = (XmlNode)UtilityXml.GetChild(documentElement, "webServer");
+							XmlNode xmlNode = UtilityXml.GetChild(documentElement, "webServer");
 
 							if (xmlNode != null && xmlNode.Attributes != null)
 							{
@@ -254,7 +254,7 @@ namespace JaldeMex.LicenseManager.Utility
 					documentElement = confXml.DocumentElement;
 					if (documentElement != null)
 					{
-						XmlNode xmlNode = (XmlNode)UtilityXml.GetChild(documentElement, "vendorDaemons");
+						XmlNode xmlNode = UtilityXml.GetChild(documentElement, "vendorDaemons");
 
 						// Only the first "vendorDaemons" child is examined; children without a
 						// "name" attribute are ignored.
