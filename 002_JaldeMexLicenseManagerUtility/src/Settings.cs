@@ -97,7 +97,7 @@ namespace JaldeMex.LicenseManager.Utility
 				get
 				{
 #pragma warning disable CA2000 // Dispose objects before losing scope
-					string value = string.Format(CultureInfo.InvariantCulture, "http://{0}:{1}/dashboard?licenseTab=floating&vendor=mvsn&admin=systeminfo&selected=", "localhost", "8090");
+					string value = string.Format(CultureInfo.InvariantCulture, "http://{0}:{1}/dashboard?licenseTab=floating&vendor=mvsn&admin=systeminfo&selected=", "localhost", UtilityLiterals.DefaultServerPortal);
 
 					// The fixed ProgramData location is tried first; the registry "config" value
 					// is only a fallback when that file is absent.
@@ -158,7 +158,7 @@ namespace JaldeMex.LicenseManager.Utility
 						documentElement = confXml.DocumentElement;
 						if (documentElement != null)
 						{
-							string port = "8090";
+							string port = UtilityLiterals.DefaultServerPortal;
 							XmlNode xmlNode = UtilityXml.GetChild(documentElement, "webServer");
 
 							if (xmlNode != null && xmlNode.Attributes != null)
@@ -173,7 +173,7 @@ namespace JaldeMex.LicenseManager.Utility
 										}
 										else
 										{
-											port = "8090";
+											port = UtilityLiterals.DefaultServerPortal;
 										}
 									}
 								}
@@ -338,17 +338,17 @@ namespace JaldeMex.LicenseManager.Utility
 								if (!int.TryParse(tmp[0], out portValue))
 								{
 									// bad registry entry
-									tmp[0] = "27010";
+									tmp[0] = UtilityLiterals.DefaultServerPort;
 								}
 								server.Port = tmp[0];
 							}
 							else
 							{
-								server.Port = "27010";
+								server.Port = UtilityLiterals.DefaultServerPort;
 							}
 
 							server.AddressName = tmp[1];
-							server.Portal = "8090";
+							server.Portal = UtilityLiterals.DefaultServerPortal;
 							licenseServers.Add(server);
 						}
 					}
@@ -362,7 +362,7 @@ namespace JaldeMex.LicenseManager.Utility
 					string portal = string.Empty;
 					foreach (string line in portalEntries)
 					{
-						portal = "8090";
+						portal = UtilityLiterals.DefaultServerPortal;
 						LicenseServer foundServer = null;
 						if (line.Contains("@"))
 						{
@@ -380,7 +380,7 @@ namespace JaldeMex.LicenseManager.Utility
 										if (!int.TryParse(portal, out portValue))
 										{
 											// bad registry entry
-											portal = "8090";
+											portal = UtilityLiterals.DefaultServerPortal;
 										}
 										server.Portal = portal;
 										foundServer = server;
@@ -394,8 +394,8 @@ namespace JaldeMex.LicenseManager.Utility
 								{
 									foundServer = new LicenseServer();
 									foundServer.AddressName = serverName;
-									foundServer.Port = "27010";
-									foundServer.Portal = "8090";
+									foundServer.Port = UtilityLiterals.DefaultServerPort;
+									foundServer.Portal = UtilityLiterals.DefaultServerPortal;
 								}
 							}
 						}
