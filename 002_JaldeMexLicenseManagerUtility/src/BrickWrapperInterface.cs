@@ -611,9 +611,9 @@ namespace JaldeMex.LicenseManager.Utility
 
 					if (WrapperResult == 0)
 					{
-						for (int iii = 0; iii < uiSize; iii++)
+						for (int i = 0; i < uiSize; i++)
 						{
-							LicenseData license = this.CreateLicenseDataFromTSLicenseInfo(licenseInfoList[iii]);
+							LicenseData license = this.CreateLicenseDataFromTSLicenseInfo(licenseInfoList[i]);
 
 							// Handle trial requests not properly configured i.e. not providing activation id during trial elevation phase
 							if (license.FulfillmentType == FulfillmentType.Trial)

@@ -15,16 +15,16 @@ namespace JaldeMex.LicenseManager.Utility
             using (SHA256 sha256Hash = SHA256.Create())
             {
                 byte[] data = sha256Hash.ComputeHash(File.ReadAllBytes(fileName));
-                bool flag = true;
+                bool hashesMatch = true;
                 for (int i = 0; i < hash.Length; i++)
                 {
                     if (hash[i] != data[i])
                     {
-                        flag = false;
+                        hashesMatch = false;
                         break;
                     }
                 }
-                if (flag)
+                if (hashesMatch)
                 {
                     blnIsCorrupted = false;
                 }

@@ -11,7 +11,7 @@ namespace JaldeMex.LicenseManager.Utility
 	public class Entertainer : System.Windows.Forms.UserControl
 	{
 		private System.Drawing.Image loadedImage;
-		private double drehzahl;
+		private double rotationAngle;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.PictureBox pictureBox1;
 		private System.Windows.Forms.Timer timer1;
@@ -90,19 +90,19 @@ namespace JaldeMex.LicenseManager.Utility
 			// Steps 10 degrees per tick from 10 up to 360, then wraps back to 10, so one turn
 			// takes 36 frames. The angle stays a whole multiple of 10, so the exact comparison
 			// with 360 holds.
-			if (drehzahl.Equals(360))
+			if (rotationAngle.Equals(360))
 			{
-				drehzahl = 10;
+				rotationAngle = 10;
 			}
 			else
 			{
-				drehzahl += 10;
+				rotationAngle += 10;
 			}
 
 			// Rotates the original image by the full angle each time, so quality loss does not
 			// build up from frame to frame. At 45 degrees a 100x100 image needs a 141x141 bitmap.
 			Image previous = pictureBox1.Image;
-			pictureBox1.Image = RotateImage(loadedImage, drehzahl);
+			pictureBox1.Image = RotateImage(loadedImage, rotationAngle);
 			if (previous != loadedImage)
 			{
 				previous.Dispose();

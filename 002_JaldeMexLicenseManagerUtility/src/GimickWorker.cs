@@ -16,7 +16,7 @@ namespace JaldeMex.LicenseManager.Utility
         /// <summary>
         /// Progress types not matched below reload all licences.
         /// </summary>
-        public void StartWork(LoadingEntertainer entertainer, SessionData data, ActTransactionStatusHandler callback1, ProgressType pType)
+        public void StartWork(LoadingEntertainer entertainer, SessionData data, ActTransactionStatusHandler callback, ProgressType pType)
         {
             this.entertainer = entertainer;
             this.data = data;
@@ -36,7 +36,7 @@ namespace JaldeMex.LicenseManager.Utility
             }
             else if (pType == ProgressType.Processing)
             {
-                serverObject.BeginProcessing(entertainer, data, callback1, callbackMethod);
+                serverObject.BeginProcessing(entertainer, data, callback, callbackMethod);
             }
             else if (pType == ProgressType.RestartingService)
             {

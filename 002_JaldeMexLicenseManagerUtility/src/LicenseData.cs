@@ -29,7 +29,7 @@ namespace JaldeMex.LicenseManager.Utility {
 		int _SameproductCopyNumber = 1;
 		string asrFile = "";
 		int seatCount;
-        string determinat = "";
+        string determinant = "";
 		string expirationType = "";
 		System.DateTime expiryDate = System.DateTime.MinValue;
 		string fulfillmentId = "";
@@ -256,8 +256,8 @@ namespace JaldeMex.LicenseManager.Utility {
 		}
 
 		public string Determinant {
-			get => determinat;
-			set => determinat = value;
+			get => determinant;
+			set => determinant = value;
 		}
 
 		public LicenseState Status {

@@ -49,7 +49,7 @@ namespace JaldeMex.LicenseManager.Utility
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Usage", "CA2202:Do not dispose objects multiple times", Justification = "using block is used, Disposing of object will be taken care by .Net Framework")]
         private static int GetAvailablePort(int startingPort, string ipAddress)
         {
-            uint milliSeconds = 1;
+            uint seconds = 1;
 
             for (int i = startingPort; i <= endPort; i++)
             {
@@ -57,13 +57,13 @@ namespace JaldeMex.LicenseManager.Utility
                 {
                     try
                     {
-                        client.ReceiveTimeout = (int)(milliSeconds * 1000);
-                        client.SendTimeout = (int)(milliSeconds * 1000);
+                        client.ReceiveTimeout = (int)(seconds * 1000);
+                        client.SendTimeout = (int)(seconds * 1000);
 
                         var result = client.BeginConnect(ipAddress, i, null, null);
                         try
                         {
-                            if (result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(milliSeconds), false))
+                            if (result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(seconds), false))
                             {
                                 // A refused connection completes too; it throws here.
                                 client.EndConnect(result);

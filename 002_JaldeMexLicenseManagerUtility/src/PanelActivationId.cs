@@ -96,8 +96,8 @@ namespace JaldeMex.LicenseManager.Utility
 
         private bool CanEnableNext(object sender)
         {
-            bool flag = true; //Flag to check if the next step can be enabled
-            int productId = 0;
+            bool canEnable = true;
+            int idCount = 0;
 
             if (sender.GetType() == IdGrid.GetType())
             {
@@ -116,10 +116,10 @@ namespace JaldeMex.LicenseManager.Utility
 
                         if (id.Length > 0)
                         {
-                            productId++;
+                            idCount++;
                             if (id.Length < 16)
                             {
-                                flag = false;
+                                canEnable = false;
                             }
 
                         }
@@ -129,7 +129,7 @@ namespace JaldeMex.LicenseManager.Utility
                             {
                                 if (row.Cells[cellIndex - 1].Value != null)
                                 {
-                                    flag = false;
+                                    canEnable = false;
                                 }
                             }
 
@@ -139,22 +139,22 @@ namespace JaldeMex.LicenseManager.Utility
                         {
                             if (row.Cells[comboIndex].Value != null)
                             {
-                                string combopart1 = row.Cells[comboIndex].Value.ToString();
+                                string seatChoice = row.Cells[comboIndex].Value.ToString();
 
-                                if (string.IsNullOrEmpty(combopart1))
+                                if (string.IsNullOrEmpty(seatChoice))
                                 {
-                                    flag = false;
+                                    canEnable = false;
 
                                 }
-                                if (combopart1.Equals(Resources.ComboBoxSpecify, System.StringComparison.InvariantCulture))
+                                if (seatChoice.Equals(Resources.ComboBoxSpecify, System.StringComparison.InvariantCulture))
                                 {
                                     if (row.Cells[comboIndex + 1].Value == null)
                                     {
-                                        flag = false;
+                                        canEnable = false;
                                     }
                                     else if (row.Cells[comboIndex + 1].Value.ToString().Length == 0)
                                     {
-                                        flag = false;
+                                        canEnable = false;
                                     }
                                 }
 
@@ -169,7 +169,7 @@ namespace JaldeMex.LicenseManager.Utility
                         {
                             if (row.Cells[cellIndex - 1].Value != null)
                             {
-                                flag = false;
+                                canEnable = false;
                             }
                         }
                     }
@@ -179,25 +179,25 @@ namespace JaldeMex.LicenseManager.Utility
             }
             else
             {
-                flag = true;
+                canEnable = true;
                 foreach (string s in UserInput)
                 {
-                    productId++;
+                    idCount++;
                     if (s.Length > 0 && s.Length < 16)
                     {
-                        flag = false;
+                        canEnable = false;
                     }
                 }
 
             }
-            if (productId == 0)
+            if (idCount == 0)
             {
                 if (session.Task == UtilityTask.Activate)
                 {
-                    flag = false;
+                    canEnable = false;
                 }
             }
-            return flag;
+            return canEnable;
         }
         #endregion // Constructor & Private Properties
 
@@ -212,23 +212,23 @@ namespace JaldeMex.LicenseManager.Utility
                 {
                     for (int i = 0; i < IdGrid.Rows.Count; i++)
                     {
-                        bool flag = true;
+                        bool hasFullId = true;
                         DataGridViewRow row = IdGrid.Rows[i];
                         if (row.Cells[cellIndex].Value != null)
                         {
                             if (row.Cells[cellIndex].Value.ToString().Length < 16)
                             {
-                                flag = false;
+                                hasFullId = false;
                             }
                         }
                         else
                         {
-                            flag = false;
+                            hasFullId = false;
                         }
                         if ((this.session.Task == UtilityTask.Activate) && (this.comboIndex >= 0))
                         {
                             DataGridViewComboBoxCell comboBox = (DataGridViewComboBoxCell)row.Cells[comboIndex];
-                            if (flag == true)
+                            if (hasFullId == true)
                             {
                                 if (comboBox.Items.Count == 0)
                                 {

@@ -16,17 +16,17 @@ namespace JaldeMex.LicenseManager.Utility
 		/// <summary>
 		/// Rotates the point about (0, 0).
 		/// </summary>
-		public static PointF RotatePoint(PointF centerPoint, double degreeAngle)
+		public static PointF RotatePoint(PointF point, double degreeAngle)
 		{
-			return RotatePoint(centerPoint, new PointF(0f, 0f), degreeAngle);
+			return RotatePoint(point, new PointF(0f, 0f), degreeAngle);
 		}
 
-		public static PointF RotatePoint(PointF centerPoint, PointF origin, double degreeAngle)
+		public static PointF RotatePoint(PointF point, PointF origin, double degreeAngle)
 		{
 			double radians = DegreeToRadian(degreeAngle);
 			PointF result = new PointF();
-			double x0 = centerPoint.X - origin.X;
-			double y0 = centerPoint.Y - origin.Y;
+			double x0 = point.X - origin.X;
+			double y0 = point.Y - origin.Y;
 
 			// With y growing downward, as on screen, a positive angle turns clockwise: (1, 0) at
 			// 90 degrees gives about (0, 1).
@@ -36,22 +36,22 @@ namespace JaldeMex.LicenseManager.Utility
 			return result;
 		}
 
-		public static void RotatePoints(PointF[] centerPoints, double degreeAngle)
+		public static void RotatePoints(PointF[] points, double degreeAngle)
 		{
-			for (int i = 0; i < centerPoints.Length; i++)
+			for (int i = 0; i < points.Length; i++)
 			{
-				centerPoints[i] = RotatePoint(centerPoints[i], degreeAngle);
+				points[i] = RotatePoint(points[i], degreeAngle);
 			}
 		}
 
 		/// <summary>
 		/// Overwrites each point of the array in place.
 		/// </summary>
-		public static void RotatePoints(PointF[] centerPoints, PointF origin, double degreeAngle)
+		public static void RotatePoints(PointF[] points, PointF origin, double degreeAngle)
 		{
-			for (int i = 0; i < centerPoints.Length; i++)
+			for (int i = 0; i < points.Length; i++)
 			{
-				centerPoints[i] = RotatePoint(centerPoints[i], origin, degreeAngle);
+				points[i] = RotatePoint(points[i], origin, degreeAngle);
 			}
 		}
 
@@ -59,9 +59,9 @@ namespace JaldeMex.LicenseManager.Utility
 		/// Each value is rounded on its own, with halves going to even: left -20.5 gives -20, and
 		/// width 141.4 gives 141.
 		/// </summary>
-		public static Rectangle GetBounds(PointF[] centerPoints)
+		public static Rectangle GetBounds(PointF[] points)
 		{
-			RectangleF bounds = GetBoundsF(centerPoints);
+			RectangleF bounds = GetBoundsF(points);
 			return new Rectangle(
 				(int) Math.Round(bounds.Left),
 				(int) Math.Round(bounds.Top),
@@ -72,31 +72,31 @@ namespace JaldeMex.LicenseManager.Utility
 		/// <summary>
 		/// Needs at least one point, since an empty array throws on the first element.
 		/// </summary>
-		public static RectangleF GetBoundsF(PointF[] centerPoints)
+		public static RectangleF GetBoundsF(PointF[] points)
 		{
-			float minX = centerPoints[0].X;
-			float maxX = centerPoints[0].X;
-			float minY = centerPoints[0].Y;
-			float maxY = centerPoints[0].Y;
+			float minX = points[0].X;
+			float maxX = points[0].X;
+			float minY = points[0].Y;
+			float maxY = points[0].Y;
 
-			for (int i = 1; i < centerPoints.Length; i++)
+			for (int i = 1; i < points.Length; i++)
 			{
-				if (centerPoints[i].X < minX)
+				if (points[i].X < minX)
 				{
-					minX = centerPoints[i].X;
+					minX = points[i].X;
 				}
-				else if (centerPoints[i].X > maxX)
+				else if (points[i].X > maxX)
 				{
-					maxX = centerPoints[i].X;
+					maxX = points[i].X;
 				}
 
-				if (centerPoints[i].Y < minY)
+				if (points[i].Y < minY)
 				{
-					minY = centerPoints[i].Y;
+					minY = points[i].Y;
 				}
-				else if (centerPoints[i].Y > maxY)
+				else if (points[i].Y > maxY)
 				{
-					maxY = centerPoints[i].Y;
+					maxY = points[i].Y;
 				}
 			}
 

@@ -534,17 +534,17 @@ namespace JaldeMex.LicenseManager.Utility
         {
             get
             {
-                bool missing;
+                bool canDelete;
                 // A StoredRequestResult of 0 means deletion is offered.
                 if (Brick.StoredRequestResult == 0)
                 {
-                    missing = true;
+                    canDelete = true;
                 }
                 else
                 {
-                    missing = false;
+                    canDelete = false;
                 }
-                return missing;
+                return canDelete;
             }
         }
 
@@ -1336,14 +1336,14 @@ namespace JaldeMex.LicenseManager.Utility
         /// <summary>
         /// Errors the state to text.
         /// </summary>
-        /// <param name="sts">The STS.</param>
+        /// <param name="state">The state.</param>
         /// <returns></returns>
-        public static string GetErrorText(ErrorState sts)
+        public static string GetErrorText(ErrorState state)
         {
             string text = "";
-            if (sts != ErrorState.Success)
+            if (state != ErrorState.Success)
             {
-                string id = sts.ToString();
+                string id = state.ToString();
                 // The ErrorState enum name is used as the resource key, so renaming an enum member
                 // loses its localized text and produces the "unknown status" fallback with the
                 // name appended.

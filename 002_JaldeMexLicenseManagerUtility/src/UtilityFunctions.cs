@@ -154,9 +154,9 @@ namespace JaldeMex.LicenseManager.Utility
 
                 using (var assignLicense = new AssignLicenseDialog(FormType.AssignLicenseReminder))
                 {
-                    string message1 = Resources.PLSuccessfulActivation + Environment.NewLine + Resources.PLBenefitsAdditional;
+                    string header = Resources.PLSuccessfulActivation + Environment.NewLine + Resources.PLBenefitsAdditional;
 
-                    assignLicense.AssignLicenseReminder(message1, messageasperlanguage, Resources.ButtonProceed, Resources.ButtonClose, webPortalUri, saledUri);
+                    assignLicense.AssignLicenseReminder(header, messageasperlanguage, Resources.ButtonProceed, Resources.ButtonClose, webPortalUri, saledUri);
 
                     assignLicense.Icon = Resources.FloatingLicenseManagerIcon;
                     assignLicense.Text = Resources.ToolNameServer;
@@ -452,7 +452,7 @@ namespace JaldeMex.LicenseManager.Utility
             int uniqueCount = 1;
             try
             {
-                bool bFlag = false;
+                bool isFree = false;
                 do
                 {
                     if (File.Exists(string.Format(CultureInfo.InvariantCulture, filePath, uniqueCount)))
@@ -461,10 +461,10 @@ namespace JaldeMex.LicenseManager.Utility
                     }
                     else
                     {
-                        bFlag = true;
+                        isFree = true;
                     }
                 }
-                while (!bFlag);
+                while (!isFree);
             }
             catch (Exception)
             {
@@ -482,11 +482,10 @@ namespace JaldeMex.LicenseManager.Utility
         public static bool AreListsEqual(List<LicenseData> list1, List<LicenseData> list2)
         {
             LicenseComparer comparer = new LicenseComparer();
-            // Despite its name, "union" holds the items of list1 that are missing from list2;
-            // equality is decided by LicenseComparer and ignores order and count.
-            List<LicenseData> union = list1.Except(list2, comparer).ToList();
-            List<LicenseData> except = list2.Except(list1, comparer).ToList();
-            return (!union.Any()) && (!except.Any());
+            // Equality is decided by LicenseComparer and ignores order and count.
+            List<LicenseData> onlyInList1 = list1.Except(list2, comparer).ToList();
+            List<LicenseData> onlyInList2 = list2.Except(list1, comparer).ToList();
+            return (!onlyInList1.Any()) && (!onlyInList2.Any());
         }
 
         /// <summary>
