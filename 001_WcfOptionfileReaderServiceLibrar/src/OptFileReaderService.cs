@@ -11,11 +11,10 @@ namespace WcfOptionfileReaderServiceLibrary
         {
             // The drive comes from the entry assembly's location: an app on "D:\" reads
             // "D:\ProgramData\...". A missing file throws here.
-            using (StreamReader sr = new StreamReader(String.Format(System.IO.Path.GetPathRoot(Assembly.GetEntryAssembly().Location) + "ProgramData\\JaldeMex\\Floating License Manager\\FLEXnet Publisher License Server Manager\\licenses\\schneide\\schneide.opt", System.Globalization.CultureInfo.InvariantCulture)))
+            using (StreamReader sr = new StreamReader(System.IO.Path.GetPathRoot(Assembly.GetEntryAssembly().Location) + "ProgramData\\JaldeMex\\Floating License Manager\\FLEXnet Publisher License Server Manager\\licenses\\schneide\\schneide.opt"))
             {
                 // Returns the whole file as one string.
-                string data = sr.ReadToEnd();
-                return data;
+                return sr.ReadToEnd();
             }
         }
     }

@@ -1818,7 +1818,7 @@ namespace JaldeMex.LicenseManager.Utility
 			}
 			else if (number == StoredRequestIgnoredResult)
 			{
-				text = string.Format(CultureInfo.InvariantCulture, "{0}", Resources.EnterpriseError);
+				text = Resources.EnterpriseError;
 			}
 			else if (multiline)
 			{

@@ -72,9 +72,9 @@ namespace JaldeMex.LicenseManager.Utility
                     // stay Undefined.
                     if (data.Task == UtilityTask.Activate)
                     {
-                        foreach (LicenseData hasp in data.Products)
+                        foreach (LicenseData product in data.Products)
                         {
-                            if (hasp.Status == LicenseState.Undefined)
+                            if (product.Status == LicenseState.Undefined)
                             {
                                 moreProds = true;
                                 break;
@@ -332,30 +332,30 @@ namespace JaldeMex.LicenseManager.Utility
                 {
                     if (data.Task == UtilityTask.Complete)
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedComplete);
+                        this.label1.Text = Properties.Resources.SuccessFinishedComplete;
                         this.label1.Text += Environment.NewLine + Environment.NewLine + Properties.Resources.RestartToolRequired;
                     }
                     else if (data.Task == UtilityTask.Activate)
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedActivate);
+                        this.label1.Text = Properties.Resources.SuccessFinishedActivate;
                         this.label1.Text += Environment.NewLine + Environment.NewLine + Properties.Resources.RestartToolRequired;
                     }
                     else if (data.Task == UtilityTask.Return)
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedReturn);
+                        this.label1.Text = Properties.Resources.SuccessFinishedReturn;
                     }
                     else if (data.Task == UtilityTask.Repair)
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedRepair);
+                        this.label1.Text = Properties.Resources.SuccessFinishedRepair;
                     }
                     else if (data.Task == UtilityTask.Update)
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedUpdate);
+                        this.label1.Text = Properties.Resources.SuccessFinishedUpdate;
                         this.label1.Text += Environment.NewLine + Environment.NewLine + Properties.Resources.RestartToolRequired;
                     }
                     else
                     {
-                        this.label1.Text = String.Format(CultureInfo.InvariantCulture, "{0}", Properties.Resources.SuccessFinishedTransaction);
+                        this.label1.Text = Properties.Resources.SuccessFinishedTransaction;
                         this.label1.Text += Environment.NewLine + Environment.NewLine + Properties.Resources.RestartToolRequired;
                     }
                 }

@@ -103,14 +103,13 @@ namespace JaldeMex.LicenseManager.Utility
         /// </summary>
         private void RunProcess()
         {
-            bool completeAction = true;            
             // TransactionStatus fills these during the operation; clearing them keeps text from an
             // earlier run out of this one.
             session.LastDenyReason = String.Empty;
             session.LastTransactionStatus = String.Empty;
             session.LastSuccessTransactionStatus = String.Empty;
             
-            if (session.Method == ActivationMethod.ByWeb && session.SessionStatus == ErrorState.Success && completeAction)
+            if (session.Method == ActivationMethod.ByWeb && session.SessionStatus == ErrorState.Success)
             {
                 RaiseEnableCancelEvent(false);
                 RaiseEnableHelpEvent(false);
@@ -153,7 +152,7 @@ namespace JaldeMex.LicenseManager.Utility
                 }
             }
             // process with files
-            else if (session.SessionStatus == ErrorState.Success && completeAction)
+            else if (session.SessionStatus == ErrorState.Success)
             {
                 // Completing a response, or any portal activation, prints the completion heading;
                 // other file-based methods print the send-mail heading.
@@ -259,13 +258,13 @@ namespace JaldeMex.LicenseManager.Utility
 
                     }
 
-                    using (AssignLicenseDialog lang = new AssignLicenseDialog(FormType.ReturnReminder))
+                    using (AssignLicenseDialog reminder = new AssignLicenseDialog(FormType.ReturnReminder))
                     {
-                        lang.ReturnReminder(Resources.PLRequestDenied, formattedError, Resources.ButtonOk, link, linkWithLanguage);
-                        lang.Text = Resources.ToolNameServer;
-                        lang.Icon = Resources.FloatingLicenseManagerIcon;
-                        lang.StartPosition = FormStartPosition.CenterParent;
-                        lang.ShowDialog(this);
+                        reminder.ReturnReminder(Resources.PLRequestDenied, formattedError, Resources.ButtonOk, link, linkWithLanguage);
+                        reminder.Text = Resources.ToolNameServer;
+                        reminder.Icon = Resources.FloatingLicenseManagerIcon;
+                        reminder.StartPosition = FormStartPosition.CenterParent;
+                        reminder.ShowDialog(this);
                     }
 
                 }
@@ -299,7 +298,6 @@ namespace JaldeMex.LicenseManager.Utility
                             session.ReloadLicenses();
                             if (session.SessionStatus == ErrorState.Success)
                             {
-                                formattedError = string.Empty;
                                 formattedError = "\n" + Resources.SuccessfullyDeletedAlreadyReturnedLicense + "(" + session.SelectedProduct.FulfillmentId + ")";
                                 AddColoredLine(formattedError);
                             }
