@@ -651,16 +651,16 @@ namespace JaldeMex.LicenseManager.Utility
 			/// Get the asr files for specified product(current product only).
 			/// </summary>
 			/// <param name="product">The product.</param>
-			/// <param name="deter">The deter.</param>
+			/// <param name="determinant">The determinant.</param>
 			/// <returns>string array of files which contains the product version.</returns>
-			public static string[] GetProductAsrFiles(string product, string deter)
+			public static string[] GetProductAsrFiles(string product, string determinant)
 			{
 				string asrFolderPath = string.Empty;
 				string[] asrFiles = null;
 				bool valid = true;
-				// Null product or deter returns null. Empty strings search the whole "JaldeMex
+				// Null product or determinant returns null. Empty strings search the whole "JaldeMex
 				// Shared" folder recursively instead of one product's subfolder.
-				if (product == null || deter == null)
+				if (product == null || determinant == null)
 				{
 					asrFiles = null;
 					valid = false;
@@ -672,10 +672,10 @@ namespace JaldeMex.LicenseManager.Utility
 					{
 						string specialFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
 						specialFolder = Path.Combine(specialFolder, "JaldeMex Shared");
-						if (!string.IsNullOrEmpty(product) && !string.IsNullOrEmpty(deter))
+						if (!string.IsNullOrEmpty(product) && !string.IsNullOrEmpty(determinant))
 						{
 							specialFolder = Path.Combine(specialFolder, product);
-							asrFolderPath = Path.Combine(specialFolder, deter);
+							asrFolderPath = Path.Combine(specialFolder, determinant);
 						}
 						else
 						{
@@ -702,27 +702,27 @@ namespace JaldeMex.LicenseManager.Utility
 			/// Gets the version.
 			/// </summary>
 			/// <param name="product">The product.</param>
-			/// <param name="deter">The deter.</param>
+			/// <param name="determinant">The determinant.</param>
 			/// <returns>Product version</returns>
-			public static string GetVersion(string product, string deter)
+			public static string GetVersion(string product, string determinant)
 			{
 				string value = string.Empty;
 				string vlistErrorMessage = string.Empty;
 
 				// Returns an empty string when either argument is null, the key or "Version" value
 				// is missing, or the registry denies access.
-				if (product != null && deter != null)
+				if (product != null && determinant != null)
 				{
-					string fullyQualifiedEntry = string.Format(CultureInfo.InvariantCulture, "Software\\JaldeMex\\{0}\\{1}", product, deter);
+					string fullyQualifiedEntry = string.Format(CultureInfo.InvariantCulture, "Software\\JaldeMex\\{0}\\{1}", product, determinant);
 					try
 					{
 						RegistryKey key = Registry.LocalMachine.OpenSubKey(fullyQualifiedEntry, false);
 						if (key != null)
 						{
-							object go = key.GetValue("Version");
-							if (go != null)
+							object storedValue = key.GetValue("Version");
+							if (storedValue != null)
 							{
-								value = go.ToString();
+								value = storedValue.ToString();
 							}
 						}
 					}
@@ -793,10 +793,10 @@ namespace JaldeMex.LicenseManager.Utility
 					RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false);
 					if (key != null)
 					{
-						object go = key.GetValue("determinant");
-						if (go != null)
+						object storedValue = key.GetValue("determinant");
+						if (storedValue != null)
 						{
-							version = go.ToString();
+							version = storedValue.ToString();
 							path = string.Format(CultureInfo.InvariantCulture, @"Software\JaldeMex\{0}\{1}\Language\Preferred", productName, version);
 
 							SetRegistryLanguage(path, "LCID", value);
@@ -1063,10 +1063,10 @@ namespace JaldeMex.LicenseManager.Utility
 #pragma warning restore CA2000
 					if (key != null)
 					{
-						object go = key.GetValue(setting);
-						if (go != null)
+						object storedValue = key.GetValue(setting);
+						if (storedValue != null)
 						{
-							string stringVal = go.ToString();
+							string stringVal = storedValue.ToString();
 
 							// The ToolLanguage type converter turns the stored LCID string back
 							// into the enum; an unknown string can throw from ConvertFromString,
