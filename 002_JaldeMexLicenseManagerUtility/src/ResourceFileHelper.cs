@@ -16,29 +16,29 @@ namespace JaldeMex.LicenseManager.Utility
         /// <param name="resourceFileName">Name of the file to copy to the common application data directory</param>
         public static string GetResouceFileLocation(string resourceFileName)
         {
-            string FileLocation = Path.Combine(Path.GetDirectoryName(Application.CommonAppDataPath), Application.ProductVersion, resourceFileName);
+            string fileLocation = Path.Combine(Path.GetDirectoryName(Application.CommonAppDataPath), Application.ProductVersion, resourceFileName);
 
-            if (!File.Exists(FileLocation))
+            if (!File.Exists(fileLocation))
             {
-                Assembly ass = Assembly.GetExecutingAssembly();
-                string fileResourceName = ass.GetManifestResourceNames().FirstOrDefault(t => t.EndsWith(resourceFileName, StringComparison.InvariantCulture));
+                Assembly assembly = Assembly.GetExecutingAssembly();
+                string fileResourceName = assembly.GetManifestResourceNames().FirstOrDefault(t => t.EndsWith(resourceFileName, StringComparison.InvariantCulture));
 
-                using (Stream s = ass.GetManifestResourceStream(fileResourceName))
+                using (Stream s = assembly.GetManifestResourceStream(fileResourceName))
                 {
-                    using (FileStream fs = new FileStream(FileLocation, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+                    using (FileStream fs = new FileStream(fileLocation, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                     {
-                        fs.SetAccessControl(new FileSecurity(FileLocation, AccessControlSections.Access));
+                        fs.SetAccessControl(new FileSecurity(fileLocation, AccessControlSections.Access));
                         s.CopyTo(fs);
                     }
                 }
 
-                FileSecurity security = System.IO.File.GetAccessControl(FileLocation);
+                FileSecurity security = System.IO.File.GetAccessControl(fileLocation);
                 var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                 security.AddAccessRule(new FileSystemAccessRule(sid, FileSystemRights.Read, AccessControlType.Allow));
-                System.IO.File.SetAccessControl(FileLocation, security);
+                System.IO.File.SetAccessControl(fileLocation, security);
             }
 
-            return FileLocation;
+            return fileLocation;
         }
     }
 }
