@@ -18,11 +18,6 @@ namespace JaldeMex.LicenseManager.Utility.LineItemInfoService
         public string[] activationID { get; set; }
     }
 
-    public class activationIds
-    {
-        public string[] activationID { get; set; }
-    }
-
     public class lineItemInformation
     {
         public string activationID { get; set; }

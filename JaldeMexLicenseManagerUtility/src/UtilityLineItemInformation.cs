@@ -56,9 +56,6 @@ namespace JaldeMex.LicenseManager.Utility
         /// <returns>Returns Response LineItems from the LineItem information Service</returns>
         private static lineItemInformationServiceResponse GetLineitemInfoFromServer(string[] actIds)
         {
-            activationIds aids = new activationIds();
-            aids.activationID = actIds;
-
             string jonasServices;
             lineItemInformationServiceResponse responseLineItems;
             int checkConnectivityTimeout;
